@@ -381,7 +381,7 @@ namespace BelveDex
                     {
                         comments.Add(new comments_base
                         {
-                            txt = spl[s * 4 + 1],
+                            Text = spl[s * 4 + 1],
                             date = spl[s * 4 + 2],
                             name = spl[s * 4 + 3],
                             plink = spl[s * 4 + 4]
@@ -420,7 +420,7 @@ namespace BelveDex
                     // Pictures are fetched one at a time, in list order. The list is refreshed
                     // after each one, so rows fill in as they arrive.
                     Bitmap image = await GetImageBitmapFromUrl(new System.Uri(comments[i].plink));
-                    comments[i].bit = image;
+                    comments[i].Bitmap = image;
                     this.Activity.RunOnUiThread(new Java.Lang.Runnable(() =>
                     {
                         adapter.NotifyDataSetChanged();

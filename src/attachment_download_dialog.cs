@@ -21,7 +21,7 @@ namespace BelveDex
     {
         public List<attachment_class> mitems;
         public List<Action_Bar_list> options;
-        public share_list_view_adapter adapter;
+        public edited_simple_list_row_adapter adapter;
         public bool risenobo;
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace BelveDex
                         options.Add(new Action_Bar_list { txt = mitems[i].name });
                     }
 
-                    adapter = new share_list_view_adapter(this.Context, options);
+                    adapter = new edited_simple_list_row_adapter(this.Context, options);
                     lstView.Adapter = adapter;
 
                     lstView.ItemClick += delegate (object sender, AdapterView.ItemClickEventArgs e)

@@ -498,12 +498,14 @@ namespace BelveDex
                         {
 
                             ((MainActivity)Activity).UnSubscribeAarticle(id.ToString());
+                            follornah = false;
                             follow.Text = "Risibi Notifikashon ora hende komenta";
 
                         }
                         else
                         {
                             ((MainActivity)Activity).SubscribeToArticle(id.ToString());
+                            follornah = true;
                             follow.Text = "Stop Di Risibi notifikashon ora hende komenta";
                         }
                     };

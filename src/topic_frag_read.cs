@@ -166,7 +166,7 @@ namespace BelveDex
                     topicname = View.FindViewById<TextView>(Resource.Id.closedtopicname);
                     username = View.FindViewById<TextView>(Resource.Id.closedtopicusername);
                     thetext = View.FindViewById<TextView>(Resource.Id.divider2_13);
-                    comment = View.FindViewById<TextView>(Resource.Id.divider2_8);
+                    comment = View.FindViewById<TextView>(Resource.Id.commentl);
                     topicppic = View.FindViewById<ImageView>(Resource.Id.divider_6);
                     ((View)topicppic).Visibility = ViewStates.Gone;
 
