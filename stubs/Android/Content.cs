@@ -122,7 +122,7 @@ namespace Android.Content
         internal string Describe()
         {
             string text = Action + (Data != null ? " data=" + Data : "") + (Type != null ? " type=" + Type : "")
-                + string.Concat(Extras.values.Select(p => " " + p.Key + "=" + p.Value));
+                + string.Concat(Extras.values.Select(p => " " + p.Key + "=" + p.Value.Replace("\r", "").Replace("\n", "\\n")));
             return Target == null ? text : text + " [" + Target.Describe() + "]";
         }
     }

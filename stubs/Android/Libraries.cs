@@ -151,7 +151,14 @@ namespace Firebase.Iid
     {
         public static FirebaseInstanceId Instance { get; } = new FirebaseInstanceId();
 
-        public string Token => "push-token-" + Phone.DeviceId;
+        public string Token
+        {
+            get
+            {
+                Phone.Log("push: token registered");
+                return "push-token-" + Phone.DeviceId;
+            }
+        }
     }
 }
 

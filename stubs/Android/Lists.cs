@@ -99,6 +99,10 @@ namespace Android.Widget
         /// <summary>The user taps a row.</summary>
         public void ClickItem(int position)
         {
+            if (position < 0 || position >= (Adapter?.Count ?? 0))
+            {
+                throw new InvalidOperationException("no row " + position);
+            }
             View row = position - FirstVisiblePosition < rows.Count && position >= FirstVisiblePosition ? rows[position - FirstVisiblePosition] : null;
             ItemClick?.Invoke(this, new ItemClickEventArgs { Parent = this, View = row, Position = position, Id = Adapter.GetItemId(position) });
         }

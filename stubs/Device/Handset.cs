@@ -65,7 +65,7 @@ namespace Device
             {
                 answer = words[0] == "network" ? Network(words[1] == "off") : Phone.Invoke(() => Do(words, command));
             }
-            catch (Exception e) when (e is InvalidOperationException || e is IndexOutOfRangeException || e is FormatException)
+            catch (Exception e) when (e is InvalidOperationException || e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
             {
                 answer = e.Message;
             }
