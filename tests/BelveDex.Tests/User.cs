@@ -1,4 +1,6 @@
-using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
 using Device;
 using Xunit;
 
@@ -6,10 +8,10 @@ using Xunit;
 
 namespace BelveDex.Tests
 {
-    /// <summary>Starts the app on the Device and walks it as a user does.</summary>
-    static class Phone
+    /// <summary>Walks the app on the Device as a user does.</summary>
+    static class User
     {
-        /// <summary>Runs each command in turn and returns what the last one showed.</summary>
+        /// <summary>Runs each command in turn and returns what the last one printed.</summary>
         public static string Do(this Handset handset, params string[] commands)
         {
             string output = "";
@@ -35,6 +37,17 @@ namespace BelveDex.Tests
             var handset = ToTerms();
             handset.Do("tap button3");
             return handset;
+        }
+
+        public static string Preferences(this Handset handset) => File.ReadAllText(Path.Combine(handset.DataDir, "shared_prefs", "MyApp.json"));
+
+        /// <summary>Asks the backend directly, as another client on the same network would.</summary>
+        public static string Fetch(this Handset handset, string url)
+        {
+            using (var client = new HttpClient(new HttpClientHandler { Proxy = new WebProxy("http://127.0.0.1:" + handset.Backend.Port) }))
+            {
+                return client.GetStringAsync(url).Result;
+            }
         }
     }
 }
