@@ -14,10 +14,10 @@ namespace Android.App
 {
     public enum Result { Canceled = 0, Ok = -1 }
 
-    public enum StartCommandResult { NotSticky = 2, Sticky = 1 }
+    public enum StartCommandResult { Sticky = 1 }
 
     [Flags]
-    public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
+    public enum StartCommandFlags { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -77,7 +77,7 @@ namespace Android.App
 
         public T FindViewById<T>(int id) where T : View => ContentView?.FindViewById<T>(id);
 
-        public void StartActivityForResult(Intent intent, int requestCode) => Phone.Start(this, intent, requestCode, this);
+        public void StartActivityForResult(Intent intent, int requestCode) => Phone.Start(intent, requestCode, this);
 
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 

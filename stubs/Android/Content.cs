@@ -28,13 +28,9 @@ namespace Android.Content
         public Resources Resources { get; } = new Resources();
         public AssetManager Assets { get; } = new AssetManager();
 
-        public virtual void StartActivity(Intent intent) => Phone.Start(this, intent, -1, null);
+        public void StartActivity(Intent intent) => Phone.Start(intent, -1, null);
 
-        public ComponentName StartService(Intent intent)
-        {
-            Phone.StartService(intent);
-            return null;
-        }
+        public void StartService(Intent intent) => Phone.StartService(intent);
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => new SharedPreferences(name);
 
@@ -53,8 +49,6 @@ namespace Android.Content
     }
 
     public class ContextWrapper : Context { }
-
-    public class ComponentName : Java.Lang.Object { }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
     {
@@ -228,11 +222,11 @@ namespace Android.Util
         public float Density => Phone.Density;
     }
 
-    public enum ComplexUnitType { Px = 0, Dip = 1 }
+    public enum ComplexUnitType { Dip = 1 }
 
     public static class TypedValue
     {
-        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => unit == ComplexUnitType.Dip ? value * metrics.Density : value;
+        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => value * metrics.Density;
     }
 }
 

@@ -84,7 +84,7 @@ namespace Android.Support.V4.App
 
         public Fragment FindFragmentByTag(string tag) => added.LastOrDefault(f => f.Tag == tag);
 
-        public bool PopBackStackImmediate()
+        internal bool PopBackStackImmediate()
         {
             if (backStack.Count == 0)
             {

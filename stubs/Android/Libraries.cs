@@ -19,10 +19,9 @@ namespace Felipecsl.GifImageViewLibrary
     {
         public GifImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public int GifLength { get; private set; }
         public bool Animating { get; private set; }
 
-        public void SetBytes(byte[] bytes) => GifLength = bytes.Length;
+        public void SetBytes(byte[] bytes) { }
 
         public void StartAnimation() => Animating = true;
     }
@@ -113,7 +112,6 @@ namespace YouTube.Player
     public interface IYouTubePlayer
     {
         void LoadVideo(string videoId);
-        void CueVideo(string videoId);
     }
 
     public interface IYouTubePlayerProvider { }
@@ -140,8 +138,6 @@ namespace YouTube.Player
         }
 
         public void LoadVideo(string videoId) => Phone.Log("player: load video " + videoId);
-
-        public void CueVideo(string videoId) => Phone.Log("player: cue video " + videoId);
     }
 }
 

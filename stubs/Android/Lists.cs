@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public enum ScrollState { Idle = 0, TouchScroll = 1, Fling = 2 }
+    public enum ScrollState { TouchScroll = 1 }
 
     public abstract class BaseAdapter : Java.Lang.Object
     {
@@ -45,16 +45,13 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public AdapterView Parent { get; internal set; }
-            public View View { get; internal set; }
             public int Position { get; internal set; }
-            public long Id { get; internal set; }
         }
     }
 
     public class AbsListView : AdapterView
     {
-        public const int RowsOnScreen = 6;
+        const int RowsOnScreen = 6;
         IOnScrollListener scrollListener;
         List<View> rows = new List<View>();
 
@@ -103,8 +100,7 @@ namespace Android.Widget
             {
                 throw new InvalidOperationException("no row " + position);
             }
-            View row = position - FirstVisiblePosition < rows.Count && position >= FirstVisiblePosition ? rows[position - FirstVisiblePosition] : null;
-            ItemClick?.Invoke(this, new ItemClickEventArgs { Parent = this, View = row, Position = position, Id = Adapter.GetItemId(position) });
+            ItemClick?.Invoke(this, new ItemClickEventArgs { Position = position });
         }
     }
 

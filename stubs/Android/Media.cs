@@ -7,7 +7,7 @@ using Android.Platform;
 
 namespace Android.Media
 {
-    public enum RingerMode { Silent = 0, Vibrate = 1, Normal = 2 }
+    public enum RingerMode { Normal = 2 }
 
     public class AudioManager : Java.Lang.Object
     {

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-
 using System.IO;
 using System.Linq;
 using System.Net.Security;
@@ -125,7 +124,7 @@ namespace Android.Platform
         public static Activity Top => Activities.LastOrDefault();
 
         // ---- activities ----
-        internal static void Start(Context from, Intent intent, int requestCode, Activity caller)
+        internal static void Start(Intent intent, int requestCode, Activity caller)
         {
             if (intent.ComponentType == null)
             {
@@ -135,11 +134,6 @@ namespace Android.Platform
                 {
                     pendingExternal = (caller, requestCode, action);
                 }
-                return;
-            }
-            if (typeof(Service).IsAssignableFrom(intent.ComponentType))
-            {
-                StartService(intent);
                 return;
             }
             Post(() =>
