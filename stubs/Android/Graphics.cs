@@ -49,7 +49,12 @@ namespace Android.Graphics
             return decoded == null ? null : new Bitmap(decoded);
         }
 
-        public static Task<Bitmap> DecodeStreamAsync(Stream stream) => Task.Run(() => DecodeStream(stream));
+        public static async Task<Bitmap> DecodeStreamAsync(Stream stream)
+        {
+            var thread = Android.Platform.Phone.BeginRequest();
+            try { return await Task.Run(() => DecodeStream(stream)).ConfigureAwait(false); }
+            finally { Android.Platform.Phone.EndRequest(thread); }
+        }
     }
 }
 

@@ -101,7 +101,12 @@ namespace ModernHttpClient
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             var thread = Phone.BeginRequest();
-            try { return await base.SendAsync(request, cancellationToken).ConfigureAwait(false); }
+            try
+            {
+                HttpResponseMessage response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+                await response.Content.LoadIntoBufferAsync().ConfigureAwait(false);
+                return response;
+            }
             finally { Phone.EndRequest(thread); }
         }
     }

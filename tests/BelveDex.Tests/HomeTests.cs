@@ -1,4 +1,8 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace BelveDex.Tests
@@ -71,6 +75,31 @@ namespace BelveDex.Tests
                 Assert.Equal(3, Regex.Matches(video, "showtype @drawable/htn_video").Count);
                 Assert.Contains("row 3", video);
                 Assert.DoesNotContain("htn_audio", video);
+            }
+        }
+
+        [Fact]
+        public void AReplyThatIsNoNumberShowsTheNoInternetScreen()
+        {
+            using (var handset = User.ToHome())
+            using (var garbage = new TcpListener(IPAddress.Loopback, 0))
+            {
+                garbage.Start();
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        using (var client = await garbage.AcceptTcpClientAsync())
+                        {
+                            var stream = client.GetStream();
+                            await stream.ReadAsync(new byte[4096]);
+                            await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 4\r\nConnection: close\r\n\r\noops"));
+                        }
+                    }
+                });
+                var proxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)garbage.LocalEndpoint).Port);
+                WebRequest.DefaultWebProxy = proxy;
+                Assert.Contains("Button retrybutton \"Retry\"", handset.Do("tap homebutton", "screen"));
             }
         }
     }

@@ -1,7 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Device;
 using Xunit;
 
@@ -110,31 +106,6 @@ namespace BelveDex.Tests
                 Assert.Contains("Button retrybutton \"Retry\"", handset.Do("network off", "tap topicbutton", "screen"));
                 Assert.Contains("Button retrybutton \"Retry\"", handset.Do("tap homebutton", "screen"));
                 Assert.Contains("ListView lang2_listview_news", handset.Do("network on", "tap retrybutton", "screen"));
-            }
-        }
-
-        [Fact]
-        public void AReplyThatIsNoNumberShowsTheNoInternetScreen()
-        {
-            using (var handset = User.ToHome())
-            using (var garbage = new TcpListener(IPAddress.Loopback, 0))
-            {
-                garbage.Start();
-                Task.Run(async () =>
-                {
-                    while (true)
-                    {
-                        using (var client = await garbage.AcceptTcpClientAsync())
-                        {
-                            var stream = client.GetStream();
-                            await stream.ReadAsync(new byte[4096]);
-                            await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 4\r\nConnection: close\r\n\r\noops"));
-                        }
-                    }
-                });
-                var proxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)garbage.LocalEndpoint).Port);
-                WebRequest.DefaultWebProxy = proxy;
-                Assert.Contains("Button retrybutton \"Retry\"", handset.Do("tap homebutton", "screen"));
             }
         }
     }

@@ -56,6 +56,7 @@ namespace BelveDex.Tests
                 Assert.Contains("ImageView imageView1 bitmap 800x290 size 1080x300\n            TextView textView1 \"Topiko nobo\"", list);
                 Assert.Contains("Un deskripshon largu<br>0<br>" + DateTime.Today.ToString("dd/MM/yyyy") + "<br>0<br>Anonimo",
                     handset.Fetch("http://forum.example/pais/app3_get_topics.php?min=0&max=1"));
+                Assert.EndsWith("<br>358240051111110", handset.Fetch("http://forum.example/pais/app3_read_topic.php?id=14"));
             }
         }
 
