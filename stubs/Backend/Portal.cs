@@ -184,11 +184,7 @@ namespace Backend
             };
             byte[] jpeg = null;
             try { jpeg = Convert.FromBase64String(Arg(form, "myImageData")); } catch (FormatException) { }
-            if (jpeg != null && jpeg.Length > 0)
-            {
-                uploads["uploads/topic_" + topic.Id + ".jpg"] = jpeg;
-                topic.Pic = Uploads + "uploads/topic_" + topic.Id + ".jpg";
-            }
+            SetPicture(topic, jpeg, ".jpg");
             seed.Topics.Add(topic);
             return Reply.Text("good");
         }
@@ -200,13 +196,19 @@ namespace Backend
             topic.Text = Arg(q, "textdesc");
             headers.TryGetValue("Content-Type", out string type);
             var boundary = Regex.Match(type ?? "", "boundary=\"?([^\";]+)\"?", RegexOptions.IgnoreCase);
-            byte[] png = boundary.Success ? Part(body, boundary.Groups[1].Value, "nmee") : null;
-            if (png != null && png.Length > 0)
-            {
-                uploads["uploads/topic_" + topic.Id + ".png"] = png;
-                topic.Pic = Uploads + "uploads/topic_" + topic.Id + ".png";
-            }
+            SetPicture(topic, boundary.Success ? Part(body, boundary.Groups[1].Value, "nmee") : null, ".png");
             return Reply.Text("good");
+        }
+
+        // Keeps an uploaded picture, when one came, as the topic's picture.
+        void SetPicture(Topic topic, byte[] picture, string extension)
+        {
+            if (picture != null && picture.Length > 0)
+            {
+                string relative = "uploads/topic_" + topic.Id + extension;
+                uploads[relative] = picture;
+                topic.Pic = Uploads + relative;
+            }
         }
 
         // The body is scanned as Latin-1, where every byte is one char, so offsets carry over to bytes.
