@@ -86,14 +86,14 @@ namespace Android.Platform
 
         internal static void EndRequest(MainThread thread) => Interlocked.Decrement(ref thread.Pending);
 
-        /// <summary>Waits until the UI queue is empty and nothing is in flight for a short quiet spell.</summary>
+        /// <summary>Waits until the UI queue is empty, nothing is in flight and no pool work waits, for a short quiet spell.</summary>
         public static bool WaitIdle(TimeSpan limit)
         {
             var watch = System.Diagnostics.Stopwatch.StartNew();
             var quiet = System.Diagnostics.Stopwatch.StartNew();
             while (watch.Elapsed < limit)
             {
-                if (!main.Idle)
+                if (!main.Idle || ThreadPool.PendingWorkItemCount > 0)
                 {
                     quiet.Restart();
                 }
