@@ -31,10 +31,10 @@ namespace Device
         /// <summary>What the app asked of the system while it started.</summary>
         public string Output { get; }
 
-        Handset(string dataDir)
+        Handset(string dataDir, string backendData)
         {
             DataDir = dataDir;
-            Backend = BackendServer.Start();
+            Backend = BackendServer.Start(backendData);
             var proxy = new WebProxy("http://127.0.0.1:" + Backend.Port);
             HttpClient.DefaultProxy = proxy;
             WebRequest.DefaultWebProxy = proxy;
@@ -47,8 +47,12 @@ namespace Device
             Output = Settle();
         }
 
-        /// <summary>Starts the phone with the app; a data folder of an earlier start keeps its preferences and permissions.</summary>
-        public static Handset Start(string dataDir = null) => new Handset(dataDir ?? Path.Combine(Path.GetTempPath(), "belvedex-" + Guid.NewGuid().ToString("N")));
+        /// <summary>
+        /// Starts the phone with the app; a data folder of an earlier start keeps its preferences and permissions.
+        /// The backend serves its own seed unless another data folder is given.
+        /// </summary>
+        public static Handset Start(string dataDir = null, string backendData = null) =>
+            new Handset(dataDir ?? Path.Combine(Path.GetTempPath(), "belvedex-" + Guid.NewGuid().ToString("N")), backendData);
 
         public void Dispose()
         {
