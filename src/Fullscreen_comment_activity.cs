@@ -72,7 +72,7 @@ namespace BelveDex
                                     else
                                     {
                                         Toast.MakeText(this, "Error posting comment, please try again", ToastLength.Short).Show();
-
+                                        mainbut.Enabled = true;
 
                                     }
 
@@ -85,12 +85,8 @@ namespace BelveDex
                         catch
                         {
                             Toast.MakeText(this, "Error posting comment, please try again in a moment...", ToastLength.Short).Show();
-                            
-
-                        }
-                        finally
-                        {
                             mainbut.Enabled = true;
+
                         }
                     }
                     else
@@ -128,7 +124,7 @@ namespace BelveDex
                                         else
                                         {
                                             Toast.MakeText(this, "Error posting comment, please try again", ToastLength.Short).Show();
-
+                                            mainbut.Enabled = true;
 
                                         }
 
@@ -140,12 +136,8 @@ namespace BelveDex
                             catch
                             {
                                 Toast.MakeText(this, "Error posting comment, please try again in a moment...", ToastLength.Short).Show();
-
-
-                            }
-                            finally
-                            {
                                 mainbut.Enabled = true;
+
                             }
                         }
 

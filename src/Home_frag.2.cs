@@ -311,7 +311,7 @@ namespace BelveDex
             base.OnActivityCreated(savedInstanceState);
             if (risenobo)
             {
-                comments_dialog new1 = (comments_dialog)FragmentManager.FindFragmentByTag("dialog");
+                topic_comments_dialog new1 = (topic_comments_dialog)FragmentManager.FindFragmentByTag("dialog");
                 if (new1 != null)
                 {
                     new1.Dismiss();
@@ -399,7 +399,7 @@ namespace BelveDex
             catch (Exception e) when (e is InvalidCastException || e is WebException)
             {
                 Toast.MakeText(this.Context, "There is no internet connection available", ToastLength.Short).Show();
-                comments_dialog new1 = (comments_dialog)FragmentManager.FindFragmentByTag("dialog");
+                topic_comments_dialog new1 = (topic_comments_dialog)FragmentManager.FindFragmentByTag("dialog");
                 if (new1 != null)
                 {
                     new1.Dismiss();
@@ -421,7 +421,7 @@ namespace BelveDex
                     // after each one, so rows fill in as they arrive.
                     Bitmap image = await GetImageBitmapFromUrl(new System.Uri(comments[i].plink));
                     comments[i].Bitmap = image;
-                    this.Activity.RunOnUiThread(new Java.Lang.Runnable(() =>
+                    this.Activity?.RunOnUiThread(new Java.Lang.Runnable(() =>
                     {
                         adapter.NotifyDataSetChanged();
                     }));
@@ -436,11 +436,11 @@ namespace BelveDex
         {
             try
             {
-                var handler = new System.Net.Http.HttpClient(new ModernHttpClient.NativeMessageHandler());
+                using var handler = new System.Net.Http.HttpClient(new ModernHttpClient.NativeMessageHandler());
                 HttpResponseMessage request;
                 // ConfigureAwait(false) lets the download and decode continue off the UI thread.
                 // That is why the caller posts NotifyDataSetChanged back through RunOnUiThread.
-                var response = await handler.GetAsync(url).ConfigureAwait(false);
+                using var response = await handler.GetAsync(url).ConfigureAwait(false);
                 request = response;
 
                 if (request.IsSuccessStatusCode)
@@ -616,6 +616,7 @@ namespace BelveDex
             catch (Exception e)
             {
                 string ee = e.ToString();
+                Toast.MakeText(Context, "Bo topiko no a ser krea... purba atrobe", ToastLength.Long).Show();
             }
             finally
             {

@@ -217,7 +217,7 @@ namespace BelveDex
                     await loadimages(min);
                     if (times > 5)
                     {
-                        WebClient xd = new WebClient();
+                        using WebClient xd = new WebClient();
                         xd.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ads_download);
                         xd.DownloadStringAsync(new Uri("http://newsportal.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
 
@@ -293,7 +293,7 @@ namespace BelveDex
                     await loadimages(0);
                     if (times > 5)
                     {
-                        WebClient xd = new WebClient();
+                        using WebClient xd = new WebClient();
                         xd.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ads_download);
                         xd.DownloadStringAsync(new Uri("http://newsportal.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
 
@@ -381,9 +381,9 @@ namespace BelveDex
                             adapter.NotifyDataSetChanged();
                         });
                     }
-                    wait = false;
                 }
             }
+            wait = false;
         }
         public async void LoadAndShowAdsImages(int st)
         {
@@ -415,7 +415,7 @@ namespace BelveDex
         public void downloader_amount_news(object sender, DownloadStringCompletedEventArgs e)// after getting limit.
         {
 
-            WebClient downloader = new WebClient();
+            using WebClient downloader = new WebClient();
             if (e.Error == null)
             {
                 String[] separatedString = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
@@ -457,7 +457,7 @@ namespace BelveDex
                     }
                     if (System.Convert.ToInt32(separatedString[1]) > lasttopicid)
                     {
-                        ((MainActivity)Activity).displayNotiTopic(true);
+                        ((MainActivity)Activity)?.displayNotiTopic(true);
                     }
                 } else
                 {
@@ -490,8 +490,8 @@ namespace BelveDex
         {
             try
             {
-                HttpClient client = new HttpClient(new NativeMessageHandler());
-                var response = await client.GetAsync(url).ConfigureAwait(false);
+                using HttpClient client = new HttpClient(new NativeMessageHandler());
+                using var response = await client.GetAsync(url).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     using (var data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))

@@ -184,8 +184,8 @@ namespace BelveDex
 
             try
             {
-                HttpClient httpClient = new HttpClient(new NativeMessageHandler());
-                var imageBytes = await httpClient.GetAsync(url, ct).ConfigureAwait(false);
+                using HttpClient httpClient = new HttpClient(new NativeMessageHandler());
+                using var imageBytes = await httpClient.GetAsync(url, ct).ConfigureAwait(false);
                 if (imageBytes.IsSuccessStatusCode)
                 {
                     using (var data = await imageBytes.Content.ReadAsStreamAsync().ConfigureAwait(false))

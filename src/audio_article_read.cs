@@ -74,6 +74,7 @@ namespace BelveDex
         public string type;
         public bool follornah;
         public bool loaded;
+        public int retries;
         private System.Threading.CancellationTokenSource _cts = new System.Threading.CancellationTokenSource();
         /// <summary>
         /// Takes the article id sent to every server request; risenobo starts false so OnCreateView
@@ -86,11 +87,12 @@ namespace BelveDex
             type = t;
         }
         /// <summary>
-        /// Activity is normally still null while a fragment is being constructed, so this branch
-        /// rarely runs; id then stays 0.
+        /// Android recreates the fragment through this constructor with no article id, so risenobo
+        /// makes OnCreateView show the no-internet screen instead of asking for article 0.
         /// </summary>
         public audio_article_read()
         {
+            risenobo = true;
             if(Activity != null)
             {
                 ((MainActivity)Activity).addfragment(new nointa(), "nointernet");
@@ -173,18 +175,17 @@ namespace BelveDex
 
                     adsstrings = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
                     localads = view.FindViewById<ImageView>(Resource.Id.localads);
-                    // A blank link leaves the tap with no effect; a reply with fewer than four
-                    // parts throws inside the handler, outside this try.
+                    // A blank link, or a reply with no ad, leaves the tap with no effect.
                     localads.Click += delegate
                     {
-                        if (adsstrings[3] != "")
+                        if (adsstrings.Length > 3 && adsstrings[3] != "")
                         {
                             ((MainActivity)Activity).openlink(adsstrings[3]);
                         }
                     };
                     // Only the value "1" enlarges the banner; the change is made on the existing
                     // LayoutParams object without a new request for layout.
-                    if(adsstrings[5] == "1")
+                    if(adsstrings.Length > 5 && adsstrings[5] == "1")
                     {
                         ViewGroup.LayoutParams layoutParams = localads.LayoutParameters;
                         layoutParams.Height = ConvertDpIntoPx(Context, 175);
@@ -540,10 +541,10 @@ namespace BelveDex
                                 catch { }
                             }
                         }
-                        else
+                        else if (retries++ < 3)
                         {
-                            // Any failure retries at once and without limit; reloadcomments loops
-                            // the same way on repeated errors.
+                            // A failure retries at once; with the retries of reload_download_complete,
+                            // at most three times for this screen.
                             reloadcomments();
                         }
                     };
@@ -669,7 +670,7 @@ namespace BelveDex
                     catch { }
                 }
             }
-            else
+            else if (retries++ < 3)
             {
                 reloadcomments();
             }
@@ -728,8 +729,8 @@ namespace BelveDex
         {
             try
             {
-                HttpClient httpClient = new HttpClient(new NativeMessageHandler());
-                var result = await httpClient.GetAsync(url).ConfigureAwait(false);
+                using HttpClient httpClient = new HttpClient(new NativeMessageHandler());
+                using var result = await httpClient.GetAsync(url).ConfigureAwait(false);
 
                 if (result.IsSuccessStatusCode)
                 {
@@ -742,21 +743,21 @@ namespace BelveDex
             }
             catch
             {
-                // This line can run off the UI thread after ConfigureAwait(false); the exception
-                // it throws there is not caught.
-                Toast.MakeText(Context, "Error loading picture...", ToastLength.Short).Show();
+                // This can run off the UI thread after ConfigureAwait(false), so the toast is
+                // posted to it.
+                Activity?.RunOnUiThread(() => Toast.MakeText(Context, "Error loading picture...", ToastLength.Short).Show());
             }
             return null;
         }
         /// <summary>
         /// mp exists only after the ad reply has arrived; if the view is closed sooner, mp is null
-        /// and this throws.
+        /// and there is nothing to stop.
         /// </summary>
         public override void OnDestroyView()
         {
             base.OnDestroyView();
-            mp.Stop();
-            mp.Dispose();
+            mp?.Stop();
+            mp?.Dispose();
         }
         /// <summary>
         /// Playback starts on its own once prepared; the parameter hides the field of the same name

@@ -65,7 +65,10 @@ namespace BelveDex
         public override async void OnResume()
         {
             base.OnResume();
-
+            if (risenobo)
+            {
+                return;
+            }
             Bitmap bmpz = await GetImageBitmapFromUrl(new Uri(pplink));
             img.SetImageBitmap(bmpz);
 

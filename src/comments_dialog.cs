@@ -152,7 +152,7 @@ namespace BelveDex
                 {
                     Bitmap bmpz = await GetImageBitmapFromUrl(new Uri(comments[i].plink));
                     comments[i].Bitmap = bmpz;
-                    Activity.RunOnUiThread(() => { adapter.NotifyDataSetChanged(); });
+                    Activity?.RunOnUiThread(() => { adapter.NotifyDataSetChanged(); });
                 }
                 
             }
@@ -161,9 +161,9 @@ namespace BelveDex
         {
             try
             {
-                var httpClient = new HttpClient(new NativeMessageHandler());
+                using var httpClient = new HttpClient(new NativeMessageHandler());
 
-                var response = await httpClient.GetAsync(url).ConfigureAwait(false);
+                using var response = await httpClient.GetAsync(url).ConfigureAwait(false);
 
                 if (response.IsSuccessStatusCode)
                 {

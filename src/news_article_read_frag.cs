@@ -97,6 +97,7 @@ namespace BelveDex
         public bool risenobo;
         public string type;
         public bool follornah;
+        public int retries;
 
         public LinearLayout lini1;
         public LinearLayout lini2;
@@ -110,6 +111,7 @@ namespace BelveDex
 
         public news_article_read_frag()
         {
+            risenobo = true;
             if(Activity != null)
             {
                 ((MainActivity) Activity).addfragment(new nointa(), "nointernet");
@@ -286,7 +288,7 @@ namespace BelveDex
                     catch { }
                 }
             }
-            else
+            else if (retries++ < 3)
             {
                 reloadcomments();
             }
@@ -300,7 +302,6 @@ namespace BelveDex
             {
                 using (System.Net.WebClient wc = new System.Net.WebClient())
                 {
-                    wc.DownloadStringAsync(new Uri("http://www.news-backend.example/pais/app2_get_article_comments.php?idd=" + id.ToString()));
                     wc.DownloadStringCompleted += delegate (object sender, DownloadStringCompletedEventArgs e)
                     {
                         if (e.Error == null)
@@ -383,12 +384,13 @@ namespace BelveDex
                                 }
                             }
                         }
-                        else
+                        else if (retries++ < 3)
                         {
                             reloadcomments();
 
                         }
                     };
+                    await wc.DownloadStringTaskAsync(new Uri("http://www.news-backend.example/pais/app2_get_article_comments.php?idd=" + id.ToString()));
                 }
             }
             catch { Toast.MakeText(Context, "Error retrieving comments...", ToastLength.Short).Show();  }
@@ -416,7 +418,7 @@ namespace BelveDex
                         
                     };
                     
-                    if(adsstrings[5] == "1")
+                    if(adsstrings.Length > 5 && adsstrings[5] == "1")
                     {
                         ViewGroup.LayoutParams lplocalads = localads.LayoutParameters;
                         lplocalads.Height = ConvertDpIntoPx(Context, 175);
@@ -782,8 +784,8 @@ namespace BelveDex
         {
             try
             {
-                var httpClient = new System.Net.Http.HttpClient(new NativeMessageHandler());
-                var response = await httpClient.GetAsync(url).ConfigureAwait(false);
+                using var httpClient = new System.Net.Http.HttpClient(new NativeMessageHandler());
+                using var response = await httpClient.GetAsync(url).ConfigureAwait(false);
 
                 HttpResponseMessage httpResponse;
                 httpResponse = response;
@@ -802,7 +804,7 @@ namespace BelveDex
 
             catch
             {
-                Toast.MakeText(Context, "Error loading picture...", ToastLength.Short).Show();
+                Activity?.RunOnUiThread(() => Toast.MakeText(Context, "Error loading picture...", ToastLength.Short).Show());
             }
             return null;
         }

@@ -161,8 +161,8 @@ namespace BelveDex
 
             try
             {
-                HttpClient httpClient = new HttpClient(new NativeMessageHandler());
-                var imageBytes = await httpClient.GetAsync(url).ConfigureAwait(false);
+                using HttpClient httpClient = new HttpClient(new NativeMessageHandler());
+                using var imageBytes = await httpClient.GetAsync(url).ConfigureAwait(false);
                 if (imageBytes.IsSuccessStatusCode)
                 {
                     using (var data = await imageBytes.Content.ReadAsStreamAsync().ConfigureAwait(false))
@@ -227,6 +227,10 @@ namespace BelveDex
 
         public async void AlbumPicsDownload(object senderr, DownloadStringCompletedEventArgs ee)
         {
+            if (View == null)
+            {
+                return;
+            }
             if (ee.Error == null)
             {
                 // Reply is fields split by "||||", five per album: id, image path, name, text,

@@ -71,6 +71,7 @@ namespace BelveDex
             LinearLayout icone = view.FindViewById<LinearLayout>(Resource.Id.icone);
             icone.Visibility = ViewStates.Visible;
             Button delete = view.FindViewById<Button>(Resource.Id.delete);
+            delete.Enabled = false;
             delete.Click += (object a, EventArgs b) => {
              try
              {
@@ -126,6 +127,7 @@ namespace BelveDex
                         if (deviceid == deviceid2)
                         {
                             post.Click += butsend;
+                            view.FindViewById<Button>(Resource.Id.delete).Enabled = true;
                         }
                     }
                 }
@@ -198,7 +200,7 @@ namespace BelveDex
              using (WebClient client = new WebClient())
              {
                  ISharedPreferences idu = Application.Context.GetSharedPreferences("MyApp", FileCreationMode.Private);
-                 HttpClient httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+                 using HttpClient httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
                  MultipartFormDataContent content = new MultipartFormDataContent();
                  if (imageloaded)
                  {
@@ -225,7 +227,7 @@ namespace BelveDex
              }
              catch
              {
-                 
+                 Toast.MakeText(Context, "Bo topiko no a ser krea... purba atrobe", ToastLength.Long).Show();
              }
          finally
          {

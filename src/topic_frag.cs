@@ -163,7 +163,7 @@ namespace BelveDex
                         }
                         else
                         {
-                            ((MainActivity)Activity).addfragment(new nointa(0,cat), "noint");
+                            ((MainActivity)Activity)?.addfragment(new nointa(0,cat), "noint");
                         }
                     };
 
@@ -248,7 +248,7 @@ namespace BelveDex
                     cointainer.Visibility = ViewStates.Visible;
                     if (times > 5)
                     {
-                        WebClient client = new WebClient();
+                        using WebClient client = new WebClient();
                         client.DownloadStringCompleted += ads_download;
                         client.DownloadStringAsync(new Uri("http://topics-server.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
                     }
@@ -259,12 +259,12 @@ namespace BelveDex
                 }
                 else
                 {
-                    ((MainActivity)Activity).addfragment(new nointa(0,cat), "noint");
+                    ((MainActivity)Activity)?.addfragment(new nointa(0,cat), "noint");
                 }
             }
             catch
             {
-                ((MainActivity)Activity).addfragment(new nointa(0,cat), "noint");
+                ((MainActivity)Activity)?.addfragment(new nointa(0,cat), "noint");
             }
         }
         public async  void LoadAndShowAdsImages(int st)
@@ -326,9 +326,9 @@ namespace BelveDex
 
                     }
                 }
-                wait = false;
 
             }
+            wait = false;
 
         }
        public async Task loadimages(int st)
@@ -439,7 +439,7 @@ namespace BelveDex
                     await loadimages(min);
                     if (times > 5)
                     {
-                        WebClient client = new WebClient();
+                        using WebClient client = new WebClient();
                         client.DownloadStringCompleted += ads_download;
                         client.DownloadStringAsync(new Uri("http://topics-server.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
                     }
@@ -464,9 +464,9 @@ namespace BelveDex
             {
             Bitmap imageBitmap = null;
 
-            HttpClient httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+            using HttpClient httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
 
-            HttpResponseMessage result1 = await httpClient.GetAsync(url).ConfigureAwait(false);
+            using HttpResponseMessage result1 = await httpClient.GetAsync(url).ConfigureAwait(false);
             HttpResponseMessage imageResponse = result1;
             if (imageResponse.IsSuccessStatusCode)
             {

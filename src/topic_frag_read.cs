@@ -229,7 +229,7 @@ namespace BelveDex
             }
             catch
             {
-                ((MainActivity)Activity).addfragment(new nointa(), "nointernet");
+                ((MainActivity)Activity)?.addfragment(new nointa(), "nointernet");
             }
         }
 
@@ -241,7 +241,7 @@ namespace BelveDex
                 {
                     adsstrings = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
                     txtad = View.FindViewById<TextView>(Resource.Id.mentalpriv);
-                    txtad.Text = adsstrings[4];
+                    txtad.Text = adsstrings.Length > 4 ? adsstrings[4] : "";
                     if (txtad.Text.Trim() == "")
                     {
                         ((View)txtad).Visibility = ViewStates.Gone;
@@ -251,14 +251,14 @@ namespace BelveDex
                     localads = View.FindViewById<ImageView>(Resource.Id.divider2_8);
                     ((View)localads).Click += delegate
                     {
-                        if (adsstrings[3] != "")
+                        if (adsstrings.Length > 3 && adsstrings[3] != "")
                         {
                             ((MainActivity)Activity).openlink(adsstrings[3]);
                         }
                     };
                     
 
-                    if (adsstrings[5] == "1")
+                    if (adsstrings.Length > 5 && adsstrings[5] == "1")
                     {
                         ViewGroup.LayoutParams layoutParams = localads.LayoutParameters;
                         layoutParams.Height = ConvertDpIntoPx(Context, 175);
@@ -291,49 +291,56 @@ namespace BelveDex
             {
                 using (WebClient client = new WebClient())
                 {
-                    client.DownloadStringAsync(new Uri("http://www.forum.example/pais/app3_topics_get_comments.php?idd=" + id.ToString()));
                     client.DownloadStringCompleted += new DownloadStringCompletedEventHandler((sender, e) =>
                     {
-                        if (e.Error == null)
+                        try
                         {
-                            string[] separatedString = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
-                            numcomments = Convert.ToInt32(separatedString[0]);
-                            if (separatedString[0] != "0")
+                            if (e.Error == null)
                             {
-
-                                var num = System.Convert.ToInt32(separatedString[0]);
-                                if (num >= 1)
+                                string[] separatedString = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
+                                numcomments = Convert.ToInt32(separatedString[0]);
+                                if (separatedString[0] != "0")
                                 {
-                                    nam_txt.Text = System.Text.RegularExpressions.Regex.Replace(separatedString[3], @"\t|\n|\r", "");
-                                    comment_txt.Text = separatedString[1];
-                                    date_txt.Text = separatedString[2];
-                                    compic_url[0] = separatedString[4];
-                                    ((View)CommentBlock1).Visibility = ViewStates.Visible;
-                                    ((View)commentslayy).Visibility = ViewStates.Visible;
-                                }
-                                if (num >= 2)
-                                {
-                                    nam2_txt.Text = System.Text.RegularExpressions.Regex.Replace(separatedString[7], @"\t|\n|\r", "");
-                                    comment2_txt.Text = separatedString[5];
-                                    date2_txt.Text = separatedString[6];
-                                    compic_url[1] = separatedString[8];
-                                    ((View)CommentBlock2).Visibility = ViewStates.Visible;
-                                }
 
-                                if (num >= 3)
-                                {
-                                    nam3_txt.Text = System.Text.RegularExpressions.Regex.Replace(separatedString[11], @"\t|\n|\r", "");
-                                    comment3_txt.Text = separatedString[9];
-                                    date3_txt.Text = separatedString[10];
-                                    compic_url[2] = separatedString[12];
-                                    ((View)CommentBlock3).Visibility = ViewStates.Visible;
-                                    ((View)viewmore).Visibility = ViewStates.Visible;
+                                    var num = System.Convert.ToInt32(separatedString[0]);
+                                    if (num >= 1)
+                                    {
+                                        nam_txt.Text = System.Text.RegularExpressions.Regex.Replace(separatedString[3], @"\t|\n|\r", "");
+                                        comment_txt.Text = separatedString[1];
+                                        date_txt.Text = separatedString[2];
+                                        compic_url[0] = separatedString[4];
+                                        ((View)CommentBlock1).Visibility = ViewStates.Visible;
+                                        ((View)commentslayy).Visibility = ViewStates.Visible;
+                                    }
+                                    if (num >= 2)
+                                    {
+                                        nam2_txt.Text = System.Text.RegularExpressions.Regex.Replace(separatedString[7], @"\t|\n|\r", "");
+                                        comment2_txt.Text = separatedString[5];
+                                        date2_txt.Text = separatedString[6];
+                                        compic_url[1] = separatedString[8];
+                                        ((View)CommentBlock2).Visibility = ViewStates.Visible;
+                                    }
 
-                                    viewmore.Click += OpenCommentsDialog;
+                                    if (num >= 3)
+                                    {
+                                        nam3_txt.Text = System.Text.RegularExpressions.Regex.Replace(separatedString[11], @"\t|\n|\r", "");
+                                        comment3_txt.Text = separatedString[9];
+                                        date3_txt.Text = separatedString[10];
+                                        compic_url[2] = separatedString[12];
+                                        ((View)CommentBlock3).Visibility = ViewStates.Visible;
+                                        ((View)viewmore).Visibility = ViewStates.Visible;
+
+                                        viewmore.Click += OpenCommentsDialog;
+                                    }
                                 }
                             }
                         }
+                        catch
+                        {
+                            Toast.MakeText(Context, "Error retrieving comments...", ToastLength.Short).Show();
+                        }
                     });
+                    await client.DownloadStringTaskAsync(new Uri("http://www.forum.example/pais/app3_topics_get_comments.php?idd=" + id.ToString()));
                 }
             }
             catch
@@ -441,8 +448,8 @@ namespace BelveDex
             try
             {
                 
-                var httpClient = new HttpClient(new NativeMessageHandler());
-                var imageBytes = await httpClient.GetAsync(url).ConfigureAwait(false);
+                using var httpClient = new HttpClient(new NativeMessageHandler());
+                using var imageBytes = await httpClient.GetAsync(url).ConfigureAwait(false);
                 if (imageBytes.IsSuccessStatusCode)
                 {
                     using (var data = await imageBytes.Content.ReadAsStreamAsync().ConfigureAwait(false))

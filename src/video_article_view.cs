@@ -69,6 +69,7 @@ namespace BelveDex
         public bool risenobo;
         public string type;
         public bool follornah;
+        public int retries;
         public video_article_view(int i , string t)
         {
             id = i;
@@ -78,6 +79,7 @@ namespace BelveDex
 
         public video_article_view()
         {
+            risenobo = true;
             if (Activity != null)
                 ((MainActivity)Activity).addfragment(new nointa(), "nointernet");
         }
@@ -153,10 +155,10 @@ namespace BelveDex
                     localads = view.FindViewById<ImageView>(Resource.Id.localads);
                     localads.Click += delegate
                     {
-                        if (adsstrings[3] != "")
+                        if (adsstrings.Length > 3 && adsstrings[3] != "")
                             ((MainActivity)Activity).openlink(adsstrings[3]);
                     };
-                    if (adsstrings[5] == "1")
+                    if (adsstrings.Length > 5 && adsstrings[5] == "1")
                     {
                         var parms = localads.LayoutParameters;
                         parms.Height = ConvertDpIntoPx(Context, 175);
@@ -379,8 +381,6 @@ namespace BelveDex
                 using (var client = new WebClient())
                 {
 
-                    client.DownloadStringAsync(new Uri("http://www.news-backend.example/pais/app2_get_article_comments.php?idd=" + id));
-
                     client.DownloadStringCompleted += (sender, e) =>
                     {
 
@@ -459,11 +459,12 @@ namespace BelveDex
 
                             }
                         }
-                        else
+                        else if (retries++ < 3)
                         {
                             loadcommentsblabla();
                         }
                     };
+                    await client.DownloadStringTaskAsync(new Uri("http://www.news-backend.example/pais/app2_get_article_comments.php?idd=" + id));
                 }
             }
             catch
@@ -606,7 +607,7 @@ namespace BelveDex
 
                 }
             }
-            else
+            else if (retries++ < 3)
             {
                 reloadcomments();
             }
@@ -666,8 +667,8 @@ namespace BelveDex
         {
             try
             {
-                var httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
-                var response = await httpClient.GetAsync(url).ConfigureAwait(false);
+                using var httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+                using var response = await httpClient.GetAsync(url).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     using (System.IO.Stream data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
@@ -679,7 +680,7 @@ namespace BelveDex
             }
             catch
             {
-                Toast.MakeText(this.Context, "Error loading picture...", ToastLength.Short).Show();
+                Activity?.RunOnUiThread(() => Toast.MakeText(this.Context, "Error loading picture...", ToastLength.Short).Show());
             }
 
             return null;

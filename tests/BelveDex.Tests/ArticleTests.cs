@@ -70,6 +70,22 @@ namespace BelveDex.Tests
         }
 
         [Fact]
+        public void WithoutAnAdEachArticleAndTopicScreenStillShowsItsContent()
+        {
+            using (var handset = User.ToHome(User.DataWithoutAd()))
+            {
+                Assert.Contains("TextView divider2_13 \"Topiko 10: ", handset.Do("tap topicbutton", "item list_data_view2 4", "screen"));
+                Assert.DoesNotContain("activity", handset.Do("tap divider2_8"));
+                handset.Do("tap homebutton");
+                Assert.Contains("TextView news_text_text \"Final di futbol na stadion.", handset.Do("item lang2_listview_news 3", "screen"));
+                Assert.Contains("sound: play https://newsapp.example/news/sounds/a22.wav", handset.Do("back", "item lang2_listview_news 2"));
+                Assert.Contains("TextView textt \"Wega di number: resultado di awe.", handset.Do("screen"));
+                Assert.Contains("TextView texttext \"Video: parada grandi di Karnaval.", handset.Do("back", "item lang2_listview_news 0", "screen"));
+                Assert.DoesNotContain("activity", handset.Do("tap localads"));
+            }
+        }
+
+        [Fact]
         public void AttachmentsOpenTheDownloadLinkThatServesTheFile()
         {
             using (var handset = User.ToHome())

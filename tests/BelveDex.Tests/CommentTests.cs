@@ -53,6 +53,32 @@ namespace BelveDex.Tests
                 handset.Do("item lang2_listview_news 4", "tap commentlinear", "type editText1 Sin internet", "network off");
                 Assert.Contains("toast: Error posting comment, please try again", handset.Do("tap button1"));
                 Assert.Contains("activity Fullscreen_comment_activity\n  EditText editText1 \"Sin internet\"", handset.Do("screen"));
+                Assert.Contains("toast: Comment has been posted", handset.Do("network on", "tap button1"));
+            }
+        }
+
+        [Fact]
+        public void CommentPicturesShowWhenTheCommentsComeSlowly()
+        {
+            using (var handset = User.ToHome())
+            {
+                handset.Relay("_comments.php", 1500);
+                Assert.Contains("ImageView commentsimage1 bitmap 26x26", handset.Do("item lang2_listview_news 4", "screen"));
+                Assert.Contains("ImageView userpicturecommenttext1 bitmap 26x26", handset.Do("back", "item lang2_listview_news 0", "screen"));
+                Assert.Contains("ImageView comment_ff bitmap 22x22", handset.Do("back", "tap topicbutton", "item list_data_view2 4", "screen"));
+            }
+        }
+
+        [Fact]
+        public void CommentsThatCannotLoadAreTriedAFewTimesOnly()
+        {
+            using (var handset = User.ToHome())
+            {
+                handset.Relay("get_article_comments", 0, failing: true);
+                Assert.Contains("toast: Error retrieving comments...", handset.Do("item lang2_listview_news 4"));
+                Assert.Contains("TextView news_text_text \"Final di futbol na stadion.", handset.Do("screen"));
+                Assert.DoesNotContain("(still busy)", handset.Do("back", "item lang2_listview_news 0"));
+                Assert.Contains("TextView texttext \"Video: parada grandi di Karnaval.", handset.Do("screen"));
             }
         }
 
@@ -78,6 +104,8 @@ namespace BelveDex.Tests
                 Assert.Contains("dialog topic_comments_dialog", all);
                 Assert.Contains("TextView textView1h \"Komentario 4 riba topiko 11\"", all);
                 Assert.Contains("row 0\n        ImageView imageView1h bitmap 22x22", all);
+                Assert.Contains("toast: There is no internet connection available", handset.Do("back", "network off", "tap viewmore"));
+                Assert.DoesNotContain("dialog", handset.Do("screen"));
             }
         }
     }

@@ -50,6 +50,17 @@ namespace BelveDex.Tests
         }
 
         [Fact]
+        public void WithoutAnAdScrollingStillLoadsEachNextPage()
+        {
+            using (var handset = User.ToHome(User.DataWithoutAd()))
+            {
+                string end = handset.Do("scroll lang2_listview_news", "scroll lang2_listview_news", "scroll lang2_listview_news", "screen");
+                Assert.Contains("row 23\n", end);
+                Assert.DoesNotContain("row 24", end);
+            }
+        }
+
+        [Fact]
         public void TappingARowOpensTheScreenOfItsType()
         {
             using (var handset = User.ToHome())

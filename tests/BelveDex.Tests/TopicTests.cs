@@ -23,6 +23,16 @@ namespace BelveDex.Tests
         }
 
         [Fact]
+        public void WhenTheAdFailsScrollingStillLoadsTheNextPage()
+        {
+            using (var handset = User.ToHome())
+            {
+                handset.Relay("app3_get_localads", 0, failing: true);
+                Assert.Contains("TextView textView1 \"Bon binida na e forum\"", handset.Do("tap topicbutton", "scroll list_data_view2", "scroll list_data_view2", "screen"));
+            }
+        }
+
+        [Fact]
         public void TopicReadShowsTheTopicWithoutTheEditRowForOthers()
         {
             using (var handset = User.ToHome())
