@@ -36,7 +36,7 @@ namespace BelveDex
             new Task(() =>
             {
                 Handler mainHandler = new Handler(Looper.MainLooper);
-                MessageText = intent.GetStringExtra("MyData");
+                MessageText = intent?.GetStringExtra("MyData") ?? "";
                 if (MessageText.Trim().Length <= 0)
                 {
                     mainHandler.Post(() =>
@@ -314,7 +314,7 @@ namespace BelveDex
             {
                 windowManager.RemoveView(fl);
             }
-            if (delete_thing != null)
+            if (delete_thing != null && delete_thing.IsAttachedToWindow)
             {
                 windowManager.RemoveView(delete_thing);
 

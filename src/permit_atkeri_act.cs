@@ -50,7 +50,7 @@ namespace BelveDex
             // order of that array must not change.
             if (requestCode == RequestLocationId)
             {
-                if (grantResults[5] == Permission.Granted)
+                if (grantResults.Length > 5 && grantResults[5] == Permission.Granted)
                 {
                     //Permission granted
                     StartActivity(new Intent(Android.App.Application.Context, typeof(permit_breakingnewsandoverlays)));

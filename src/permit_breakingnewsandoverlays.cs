@@ -12,9 +12,10 @@ namespace BelveDex
 {
     /// <summary>
     /// Overlay step: asks for the draw-over-other-apps permission, or goes straight on to
-    /// MainActivity when it is already granted.
+    /// MainActivity when it is already granted. It is kept while the settings screen is open, so
+    /// it gets that screen's result, and finishes itself when it moves on.
     /// </summary>
-    [Activity(Label = "permit_breakingnewsandoverlays", NoHistory = true)]
+    [Activity(Label = "permit_breakingnewsandoverlays")]
     public class permit_breakingnewsandoverlays : AppCompatActivity
     {
         public ImageView img;
@@ -37,7 +38,7 @@ namespace BelveDex
             else
             {
                 StartActivity(new Intent(Android.App.Application.Context, typeof(MainActivity)));
-
+                Finish();
             }
             Button usrl = FindViewById<Button>(Resource.Id.retrybutton);
             img = FindViewById<ImageView>(Resource.Id.photoview);
@@ -60,12 +61,14 @@ namespace BelveDex
             if (requestCode == 12)
             {
                 StartActivity(new Intent(Android.App.Application.Context, typeof(permit_atkeri_act)));
+                Finish();
             }
         }
 
         public override void OnBackPressed()
         {
             StartActivity(new Intent(Android.App.Application.Context, typeof(MainActivity)));
+            Finish();
         }
 
     }

@@ -133,6 +133,10 @@ namespace Android.Platform
                 if (caller != null && (action == Intent.ActionGetContent || action == Android.Provider.Settings.ActionManageOverlayPermission))
                 {
                     pendingExternal = (caller, requestCode, action);
+                    if (caller.NoHistory)
+                    {
+                        caller.Finish();
+                    }
                 }
                 return;
             }
@@ -161,7 +165,10 @@ namespace Android.Platform
             }
             var (activity, code, _) = pendingExternal.Value;
             pendingExternal = null;
-            Post(() => activity.DeliverResult(code, data == null ? Result.Canceled : Result.Ok, data));
+            if (Activities.Contains(activity))
+            {
+                Post(() => activity.DeliverResult(code, data == null ? Result.Canceled : Result.Ok, data));
+            }
             return true;
         }
 

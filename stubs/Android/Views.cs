@@ -79,6 +79,12 @@ namespace Android.Views
 
         public void PostInvalidate() { }
 
+        /// <summary>True while the view is in a window: an overlay, or an open activity's or dialog's content.</summary>
+        public bool IsAttachedToWindow => Phone.Overlays.Concat(Phone.Activities.SelectMany(a => a.Dialogs.Select(d => d.View).Prepend(a.ContentView)))
+            .Any(window => window != null && window.Holds(this));
+
+        bool Holds(View view) => this == view || Children.Any(c => c.Holds(view));
+
         public virtual IEnumerable<View> Children => Enumerable.Empty<View>();
 
         public T FindViewById<T>(int id) where T : View => (T)Find(id);
