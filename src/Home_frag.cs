@@ -332,10 +332,10 @@ namespace BelveDex
                     if (separatedString[0] == "2")
                     {
                         mitems[0].img_link_two = separatedString[4];
-                        mitems[0].img_link_tree = separatedString[12];
+                        mitems[0].img_link_three = separatedString[12];
                         Bitmap bp = await GetImageBitmapFromUrl(new Uri(mitems[0].img_link_two));
                         mitems[0].vid_up = bp;
-                        Bitmap bp2 = await GetImageBitmapFromUrl(new Uri(mitems[0].img_link_tree));
+                        Bitmap bp2 = await GetImageBitmapFromUrl(new Uri(mitems[0].img_link_three));
                         mitems[0].vid_down = bp2;
                         mitems[0].id_viddown = separatedString[9];
                         mitems[0].id_vidup = separatedString[1];

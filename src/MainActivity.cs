@@ -133,7 +133,7 @@ namespace BelveDex
                         case news_article_read_frag news: news.reloadcomments(); break;
                         case audio_article_read audio: audio.reloadcomments(); break;
                         case video_article_view video: video.reloadcomments(); break;
-                        case topic_frag_read topic: topic.loadcommentsblabla(); break;
+                        case topic_frag_read topic: topic.loadcomments(); break;
                     }
                 }
                 else if (data.GetStringExtra("comment") != null)
@@ -190,7 +190,7 @@ namespace BelveDex
             Application.Context.GetSharedPreferences("MyApp", FileCreationMode.Private).Edit().PutString("/topics/" + id, "1").Commit();
         }
 
-        public void UnSubscribeAarticle(string id)
+        public void UnSubscribeArticle(string id)
         {
             FirebaseMessaging.Instance.UnsubscribeFromTopic(id);
             Application.Context.GetSharedPreferences("MyApp", FileCreationMode.Private).Edit().PutString("/topics/" + id, "0").Commit();

@@ -197,7 +197,7 @@ namespace BelveDex
                     abheader = view.FindViewById<TextView>(Resource.Id.text_ab_header);
                     comment = view.FindViewById<TextView>(Resource.Id.comment);
                     com1 = view.FindViewById<LinearLayout>(Resource.Id.comment1);
-                    // All three comment rows and "view more" start hidden; loadcommentsblabla
+                    // All three comment rows and "view more" start hidden; loadcomments
                     // shows only as many as the server reports.
                     com1.Visibility = Android.Views.ViewStates.Gone;
                     comment_txt = view.FindViewById<TextView>(Resource.Id.comment_txt);
@@ -298,7 +298,7 @@ namespace BelveDex
                         }
                         else
                         {
-                            ((MainActivity)Activity).UnSubscribeAarticle(id.ToString());
+                            ((MainActivity)Activity).UnSubscribeArticle(id.ToString());
                             follornah = false;
                             follow.Text = "Risibi Notifikashon ora hende komenta";
                         }
@@ -322,10 +322,10 @@ namespace BelveDex
                     }
                     text_ex.Text = date + " | " + cat2;
 
-                    // loadcommentsblabla only starts the request, so the await returns before the
+                    // loadcomments only starts the request, so the await returns before the
                     // comments arrive. sakapicnan can then see numcomments at 0 and skip the
                     // comment pictures, which the comment handler loads itself.
-                    await loadcommentsblabla();
+                    await loadcomments();
                     await sakapicnan();
                     // The loading panel is hidden only after the main picture and the ad picture
                     // have been awaited.
@@ -433,7 +433,7 @@ namespace BelveDex
         /// comment, in the order text, date, name and picture, at indices 1 to 4, 5 to 8 and 9 to
         /// 12.
         /// </summary>
-        public async System.Threading.Tasks.Task loadcommentsblabla()
+        public async System.Threading.Tasks.Task loadcomments()
         {
             try
             {

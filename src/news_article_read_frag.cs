@@ -296,7 +296,7 @@ namespace BelveDex
 
         }
 
-        public async Task loadcommentsblabla()
+        public async Task loadcomments()
         {
             try
             {
@@ -499,7 +499,7 @@ namespace BelveDex
                         if (follornah == true)
                         {
 
-                            ((MainActivity)Activity).UnSubscribeAarticle(id.ToString());
+                            ((MainActivity)Activity).UnSubscribeArticle(id.ToString());
                             follornah = false;
                             follow.Text = "Risibi Notifikashon ora hende komenta";
 
@@ -548,7 +548,7 @@ namespace BelveDex
                     }
 
 
-                    await loadcommentsblabla();
+                    await loadcomments();
 
 
 

@@ -18,7 +18,7 @@ namespace BelveDex
 
         public string img_link { get; set; }
         public string img_link_two { get; set; }
-        public string img_link_tree { get; set; }
+        public string img_link_three { get; set; }
         
 
         public Android.Graphics.Bitmap vid_up { get; set; }

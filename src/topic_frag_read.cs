@@ -218,7 +218,7 @@ namespace BelveDex
                     thetext.Text = txt;
                     username.Text = topicStarterName;
                     loadtopicsupic();
-                    loadcommentsblabla();
+                    loadcomments();
                     //local ads
                     using (WebClient client = new WebClient())
                     {
@@ -285,7 +285,7 @@ namespace BelveDex
 
 
 
-        public async Task loadcommentsblabla()
+        public async Task loadcomments()
         {
             try
             {

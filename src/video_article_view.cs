@@ -235,7 +235,7 @@ namespace BelveDex
                     {
                         if (follornah == true)
                         {
-                            ((MainActivity)Activity).UnSubscribeAarticle(id.ToString());
+                            ((MainActivity)Activity).UnSubscribeArticle(id.ToString());
                             follornah = false;
                             follow.Text = "Risibi Notifikashon ora hende komenta";
                         }
@@ -257,7 +257,7 @@ namespace BelveDex
 
                     text_ex.Text = date + " | " + pegu;
 
-                    await loadcommentsblabla();
+                    await loadcomments();
                     await sakapicnan();
 
                     RelativeLayout m = View.FindViewById<RelativeLayout>(Resource.Id.loadingpic);
@@ -374,7 +374,7 @@ namespace BelveDex
 
 
 
-        public async Task loadcommentsblabla()
+        public async Task loadcomments()
         {
             try
             {
@@ -461,7 +461,7 @@ namespace BelveDex
                         }
                         else if (retries++ < 3)
                         {
-                            loadcommentsblabla();
+                            loadcomments();
                         }
                     };
                     await client.DownloadStringTaskAsync(new Uri("http://www.news-backend.example/pais/app2_get_article_comments.php?idd=" + id));
