@@ -88,7 +88,7 @@ namespace BelveDex
         public View view;
         public string[] realpic;
 
-        public string[] separatedStringgs;
+        public string[] separatedStrings;
 
         public string[] compic;
 
@@ -123,7 +123,7 @@ namespace BelveDex
             base.OnCreate(savedInstanceState);
         }
 
-        public void setanim(GifImageView a)
+        public void setanim(GifImageView gif)
         {
             Android.Content.Res.AssetManager assets = Context.Assets;
             byte[] bytes;
@@ -135,16 +135,16 @@ namespace BelveDex
                     bytes = ms.ToArray();
                 }
             }
-            a.SetBytes(bytes);
-            a.StartAnimation();
+            gif.SetBytes(bytes);
+            gif.StartAnimation();
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             view = inflater.Inflate(Resource.Layout.news_article_fragment, container, false);
 
-            GifImageView su = view.FindViewById<GifImageView>(Resource.Id.loadingggg);
-            setanim(su);
+            GifImageView gif = view.FindViewById<GifImageView>(Resource.Id.loadingggg);
+            setanim(gif);
 
             using (System.Net.WebClient wc = new System.Net.WebClient())
             {
@@ -265,24 +265,21 @@ namespace BelveDex
                     {
                         if (numcomments >= 1 && compic[0] != "")
                         {
-                            Bitmap aa = await GetImageBitmapFromUrl(new System.Uri(compic[0]));
-                            Bitmap work = aa;
+                            Bitmap picture = await GetImageBitmapFromUrl(new System.Uri(compic[0]));
 
-                            com_image.SetImageBitmap(work);
+                            com_image.SetImageBitmap(picture);
                         }
                         if (numcomments >= 2 && compic[1] != "")
                         {
-                            Bitmap aa = await GetImageBitmapFromUrl(new System.Uri(compic[1]));
-                            Bitmap work = aa;
+                            Bitmap picture = await GetImageBitmapFromUrl(new System.Uri(compic[1]));
 
-                            com_image2.SetImageBitmap(work);
+                            com_image2.SetImageBitmap(picture);
                         }
                         if (numcomments >= 3 && compic[2] != "")
                         {
-                            Bitmap aa = await GetImageBitmapFromUrl(new System.Uri(compic[2]));
-                            Bitmap work = aa;
+                            Bitmap picture = await GetImageBitmapFromUrl(new System.Uri(compic[2]));
 
-                            com_image3.SetImageBitmap(work);
+                            com_image3.SetImageBitmap(picture);
                         }
                     }
                     catch { }
@@ -483,8 +480,7 @@ namespace BelveDex
 
                     follow = view.FindViewById<TextView>(Resource.Id.follownotifications);
 
-                    eko = id.ToString();
-                    eko = "/topics/" + eko;
+                    eko = "/topics/" + id.ToString();
 
                     follornah = ((MainActivity)Activity).CheckForSubscription(eko);
 
@@ -616,10 +612,9 @@ namespace BelveDex
         {
             try
             {
-                Bitmap aa = await GetImageBitmapFromUrl(new System.Uri(piclink));
-                Bitmap work = aa;
-                bit = work;
-                img.SetImageBitmap(work);
+                Bitmap picture = await GetImageBitmapFromUrl(new System.Uri(piclink));
+                bit = picture;
+                img.SetImageBitmap(picture);
 
                 img.Click += delegate
                 {
@@ -628,10 +623,9 @@ namespace BelveDex
 
                 if (p2 != null && p2 != "")
                 {
-                    Bitmap aa2 = await GetImageBitmapFromUrl(new System.Uri(p2));
-                    Bitmap work2 = aa2;
-                    bit2 = work2;
-                    img2.SetImageBitmap(work2);
+                    Bitmap picture2 = await GetImageBitmapFromUrl(new System.Uri(p2));
+                    bit2 = picture2;
+                    img2.SetImageBitmap(picture2);
 
                     img2.Click += delegate
                     {
@@ -641,10 +635,9 @@ namespace BelveDex
 
                 if (p3 != null && p3 != "")
                 {
-                    Bitmap aa3 = await GetImageBitmapFromUrl(new System.Uri(p3));
-                    Bitmap work3 = aa3;
-                    bit3 = work3;
-                    img3.SetImageBitmap(work3);
+                    Bitmap picture3 = await GetImageBitmapFromUrl(new System.Uri(p3));
+                    bit3 = picture3;
+                    img3.SetImageBitmap(picture3);
 
                     img3.Click += delegate
                     {
@@ -654,34 +647,30 @@ namespace BelveDex
 
                 if (adsstrings[0] != "0" && adsstrings[0] != "" && adsstrings != null)
                 {
-                    Bitmap aaY = await GetImageBitmapFromUrl(new System.Uri(adsstrings[2]));
-                    Bitmap workY = aaY;
+                    Bitmap adpicture = await GetImageBitmapFromUrl(new System.Uri(adsstrings[2]));
 
-                    localads.SetImageBitmap(workY);
+                    localads.SetImageBitmap(adpicture);
                 }
 
                 if (numcomments >= 1 && compic[0] != "")
                 {
-                    Bitmap a = await GetImageBitmapFromUrl(new System.Uri(compic[0]));
-                    Bitmap work_pic = a;
+                    Bitmap compicture = await GetImageBitmapFromUrl(new System.Uri(compic[0]));
 
-                    com_image.SetImageBitmap(work_pic);
+                    com_image.SetImageBitmap(compicture);
 
                 }
                 if (numcomments >= 2 && compic[1] != "")
                 {
-                    Bitmap ab = await GetImageBitmapFromUrl(new System.Uri(compic[1]));
-                    Bitmap work_pic2 = ab;
+                    Bitmap compicture = await GetImageBitmapFromUrl(new System.Uri(compic[1]));
 
-                    com_image2.SetImageBitmap(work_pic2);
+                    com_image2.SetImageBitmap(compicture);
 
                 }
                 if (numcomments >= 3 && compic[2] != "")
                 {
-                    Bitmap ac = await GetImageBitmapFromUrl(new System.Uri(compic[2]));
-                    Bitmap work_pic3 = ac;
+                    Bitmap compicture = await GetImageBitmapFromUrl(new System.Uri(compic[2]));
 
-                    com_image3.SetImageBitmap(work_pic3);
+                    com_image3.SetImageBitmap(compicture);
 
                 }
             }
@@ -697,31 +686,30 @@ namespace BelveDex
 
                     var sep = new[] { "<br>" };
 
-                    separatedStringgs = e.Result.Split(sep, StringSplitOptions.None);
+                    separatedStrings = e.Result.Split(sep, StringSplitOptions.None);
 
                     ppp = 1;
                     realpic = new string[3];
                     compic = new string[3];
 
-                    this.name = separatedStringgs[0];
-                    this.piclink = separatedStringgs[2];
-                    this.text = separatedStringgs[1];
-                    this.date = separatedStringgs[4];
-                    this.cat = separatedStringgs[5];
-                    this.vidl = separatedStringgs[3];
-                    this.p2 = separatedStringgs[6];
-                    this.p3 = separatedStringgs[7];
+                    this.name = separatedStrings[0];
+                    this.piclink = separatedStrings[2];
+                    this.text = separatedStrings[1];
+                    this.date = separatedStrings[4];
+                    this.cat = separatedStrings[5];
+                    this.vidl = separatedStrings[3];
+                    this.p2 = separatedStrings[6];
+                    this.p3 = separatedStrings[7];
 
                     realpic[0] = "";
                     realpic[1] = "";
 
                     adsstrings = new string[10];
 
-                    headhead = separatedStringgs[separatedStringgs.Length - 1];
+                    headhead = separatedStrings[separatedStrings.Length - 1];
 
                     presstoget = view.FindViewById<Button>(Resource.Id.presstoget);
-                    string q = this.type;
-                    switch (q)
+                    switch (type)
                     {
                         case "normal":
                             break;
@@ -787,12 +775,9 @@ namespace BelveDex
                 using var httpClient = new System.Net.Http.HttpClient(new NativeMessageHandler());
                 using var response = await httpClient.GetAsync(url).ConfigureAwait(false);
 
-                HttpResponseMessage httpResponse;
-                httpResponse = response;
-
-                if (httpResponse.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
-                    using (var data = await httpResponse.Content.ReadAsStreamAsync().ConfigureAwait(false))
+                    using (var data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     {
                         Bitmap imageBitmap = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
 
