@@ -98,8 +98,7 @@ namespace BelveDex
             {
                 if (ready)
                 {
-                    string typeof_new = mitems[e.Position].type;
-                    switch (typeof_new)
+                    switch (mitems[e.Position].type)
                     {
                         case "normal":
                             ((MainActivity)Activity).addfragment(new news_article_read_frag(System.Convert.ToInt32(mitems[e.Position].id),mitems[e.Position].type), "newsarticle");
@@ -168,7 +167,7 @@ namespace BelveDex
                            
                             if (Activity != null)
                             {
-                                ((Activity)Activity).RunOnUiThread(() =>
+                                Activity.RunOnUiThread(() =>
                                 {
                                     adapter.NotifyDataSetChanged();
                                 });
@@ -207,7 +206,7 @@ namespace BelveDex
                         bitys.Add(null);
                         if (Activity != null)
                         {
-                            ((Activity)Activity).RunOnUiThread(() =>
+                            Activity.RunOnUiThread(() =>
                             {
                                 adapter.NotifyDataSetChanged();
                             });
@@ -240,10 +239,10 @@ namespace BelveDex
 
                 if (e.Error == null)
                 {
-                    RelativeLayout p = View.FindViewById<RelativeLayout>(Resource.Id.lang2_dload);
-                    p.Visibility = ViewStates.Gone;
-                    LinearLayout l = View.FindViewById<LinearLayout>(Resource.Id.cont3_1);
-                    l.Visibility = ViewStates.Visible;
+                    RelativeLayout loading = View.FindViewById<RelativeLayout>(Resource.Id.lang2_dload);
+                    loading.Visibility = ViewStates.Gone;
+                    LinearLayout content = View.FindViewById<LinearLayout>(Resource.Id.cont3_1);
+                    content.Visibility = ViewStates.Visible;
                     string[] sep = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
                     times = System.Convert.ToInt32(sep[0]);
                     string headline = "";
@@ -273,7 +272,7 @@ namespace BelveDex
                         }
                         if (Activity != null)
                         {
-                            ((Activity)Activity).RunOnUiThread(() =>
+                            Activity.RunOnUiThread(() =>
                             {
                                 adapter.NotifyDataSetChanged();
                             });
@@ -341,7 +340,7 @@ namespace BelveDex
                         mitems[0].id_vidup = separatedString[1];
                         if (Activity != null)
                         {
-                            ((Activity)Activity).RunOnUiThread(() =>
+                            Activity.RunOnUiThread(() =>
                             {
                                 adapter.NotifyDataSetChanged();
                             });
@@ -376,7 +375,7 @@ namespace BelveDex
                     LoadAndShowAdsImages(randomnumbear);
                     if (Activity != null)
                     {
-                        ((Activity)Activity).RunOnUiThread(() =>
+                        Activity.RunOnUiThread(() =>
                         {
                             adapter.NotifyDataSetChanged();
                         });
@@ -398,7 +397,7 @@ namespace BelveDex
                         mitems[i].Image = c;
                         if (Activity != null)
                         {
-                            ((Activity)Activity).RunOnUiThread(() =>
+                            Activity.RunOnUiThread(() =>
                             {
                                 adapter.NotifyDataSetChanged();
                             });
@@ -437,16 +436,15 @@ namespace BelveDex
                     page = 1;
                     if (limit > 10)
                     {
-                        int w = limit;
-                        int h = 10;
-                        int d = w / h;
-                        int c_l = w % h;
-                        pagelimit = d;
+                        int pagesize = 10;
+                        int pages = limit / pagesize;
+                        int rest = limit % pagesize;
+                        pagelimit = pages;
                         if (pagelimit == 0)
                         {
                             pagelimit++;
                         }
-                        if (c_l != 0 && d != 0)
+                        if (rest != 0 && pages != 0)
                         {
                             pagelimit++;
                         }
