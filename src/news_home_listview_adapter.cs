@@ -119,8 +119,8 @@ namespace BelveDex
 
 
 
-                    TextView sios = row.FindViewById<TextView>(Resource.Id.tepatitlo);
-                    sios.Text = mItems[position].name;
+                    TextView title = row.FindViewById<TextView>(Resource.Id.tepatitlo);
+                    title.Text = mItems[position].name;
 
                     ImageView vuup = row.FindViewById<ImageView>(Resource.Id.videoup);
                     vuup.SetImageBitmap(mItems[position].vid_up);
@@ -136,17 +136,17 @@ namespace BelveDex
                     ImageView imkg = row.FindViewById<ImageView>(Resource.Id.imaB);
                     imkg.SetImageBitmap(mItems[position].Image);
 
-                    TextView siosf = row.FindViewById<TextView>(Resource.Id.tepatitlo);
-                    siosf.Text = mItems[position].name;
+                    TextView title = row.FindViewById<TextView>(Resource.Id.tepatitlo);
+                    title.Text = mItems[position].name;
 
-                    TextView dayomari = row.FindViewById<TextView>(Resource.Id.dayee);
-                    dayomari.Text = mItems[position].date;
+                    TextView date = row.FindViewById<TextView>(Resource.Id.dayee);
+                    date.Text = mItems[position].date;
 
-                    TextView dayomarig = row.FindViewById<TextView>(Resource.Id.nArtictha);
-                    dayomarig.Text = mItems[position].viewsum;
+                    TextView views = row.FindViewById<TextView>(Resource.Id.nArtictha);
+                    views.Text = mItems[position].viewsum;
 
-                    TextView dayomargf = row.FindViewById<TextView>(Resource.Id.duvaCometyJud);
-                    dayomargf.Text = mItems[position].commsnum;
+                    TextView comments = row.FindViewById<TextView>(Resource.Id.duvaCometyJud);
+                    comments.Text = mItems[position].commsnum;
 
 
                     ImageView showtype = row.FindViewById<ImageView>(Resource.Id.showtype);
@@ -193,8 +193,8 @@ namespace BelveDex
                 // layout height.
                 if (mItems[position].adsize == "1")
                 {
-                    var oo = pp.LayoutParameters;
-                    oo.Height = ConvertDpIntoPx(mContext, 175);
+                    var layoutparams = pp.LayoutParameters;
+                    layoutparams.Height = ConvertDpIntoPx(mContext, 175);
                 }
 
             }
