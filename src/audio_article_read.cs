@@ -50,7 +50,7 @@ namespace BelveDex
         public ImageView imgcaps;
         public ImageView localads;
         public int id;
-        public int ppp;
+        public int piccount;
         public int numcomments;
         public LinearLayout com1, com2, com3;
         public TextView comment_txt, comment2_txt, comment3_txt;
@@ -67,7 +67,7 @@ namespace BelveDex
         public MediaPlayer mp;
         public View view;
         public string[] realpic;
-        public string[] separatedStringgs;
+        public string[] separatedStrings;
         public string[] compic;
         public string[] adsstrings;
         public bool risenobo;
@@ -329,10 +329,10 @@ namespace BelveDex
                     await sakapicnan();
                     // The loading panel is hidden only after the main picture and the ad picture
                     // have been awaited.
-                    RelativeLayout loading_pant = View.FindViewById<RelativeLayout>(Resource.Id.loadingaccfadepanel);
-                    loading_pant.Visibility = Android.Views.ViewStates.Gone;
-                    ScrollView main = View.FindViewById<ScrollView>(Resource.Id.articlemain);
-                    main.Visibility = Android.Views.ViewStates.Visible;
+                    RelativeLayout loading = View.FindViewById<RelativeLayout>(Resource.Id.loadingaccfadepanel);
+                    loading.Visibility = Android.Views.ViewStates.Gone;
+                    ScrollView body = View.FindViewById<ScrollView>(Resource.Id.articlemain);
+                    body.Visibility = Android.Views.ViewStates.Visible;
 
 
                     try
@@ -524,8 +524,8 @@ namespace BelveDex
                                 {
                                     if(numcomments >= 1 && compic[0] != "")
                                     {
-                                        Bitmap bit_comment2 = await GetImageBitmapFromUrl(new Uri(compic[0]));
-                                        com_image.SetImageBitmap(bit_comment2);
+                                        Bitmap bit_comment = await GetImageBitmapFromUrl(new Uri(compic[0]));
+                                        com_image.SetImageBitmap(bit_comment);
                                     }
                                     if (numcomments >= 2 && compic[1] != "")
                                     {
@@ -534,8 +534,8 @@ namespace BelveDex
                                     }
                                     if (numcomments >= 3 && compic[2] != "")
                                     {
-                                        Bitmap bit_comment2 = await GetImageBitmapFromUrl(new Uri(compic[2]));
-                                        com_image3.SetImageBitmap(bit_comment2);
+                                        Bitmap bit_comment3 = await GetImageBitmapFromUrl(new Uri(compic[2]));
+                                        com_image3.SetImageBitmap(bit_comment3);
                                     }
                                 }
                                 catch { }
@@ -653,8 +653,8 @@ namespace BelveDex
                     {
                         if (numcomments >= 1 && compic[0] != "")
                         {
-                            Bitmap bit_comment2 = await GetImageBitmapFromUrl(new Uri(compic[0]));
-                            com_image.SetImageBitmap(bit_comment2);
+                            Bitmap bit_comment = await GetImageBitmapFromUrl(new Uri(compic[0]));
+                            com_image.SetImageBitmap(bit_comment);
                         }
                         if (numcomments >= 2 && compic[1] != "")
                         {
@@ -663,8 +663,8 @@ namespace BelveDex
                         }
                         if (numcomments >= 3 && compic[2] != "")
                         {
-                            Bitmap bit_comment2 = await GetImageBitmapFromUrl(new Uri(compic[2]));
-                            com_image3.SetImageBitmap(bit_comment2);
+                            Bitmap bit_comment3 = await GetImageBitmapFromUrl(new Uri(compic[2]));
+                            com_image3.SetImageBitmap(bit_comment3);
                         }
                     }
                     catch { }
@@ -686,22 +686,22 @@ namespace BelveDex
             {
                 if (e.Error == null)
                 {
-                    separatedStringgs = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
-                    ppp = 1;
+                    separatedStrings = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
+                    piccount = 1;
                     // compic must exist before the comment handlers write into it; this method
                     // runs before them in the chain.
                     realpic = new string[3];
                     compic = new string[3];
-                    name = separatedStringgs[0];
-                    piclink = separatedStringgs[2];
-                    text = separatedStringgs[1];
-                    date = separatedStringgs[4];
-                    cat = separatedStringgs[5];
-                    vidl = separatedStringgs[3];
+                    name = separatedStrings[0];
+                    piclink = separatedStrings[2];
+                    text = separatedStrings[1];
+                    date = separatedStrings[4];
+                    cat = separatedStrings[5];
+                    vidl = separatedStrings[3];
 
                     realpic[0] = "";
                     realpic[1] = "";
-                    headhead = separatedStringgs[separatedStringgs.Length - 1];
+                    headhead = separatedStrings[separatedStrings.Length - 1];
                     using (WebClient client_x = new WebClient())
                     {
                         client_x.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ads_download);
