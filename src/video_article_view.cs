@@ -63,7 +63,7 @@ namespace BelveDex
         public TextView comment;
         public View view;
         public string[] realpic;
-        public string[] separatedStringgs;
+        public string[] separatedStrings;
         public string[] compic;
         public string[] adsstrings;
         public bool risenobo;
@@ -190,9 +190,9 @@ namespace BelveDex
                     com_image3 = view.FindViewById<ImageView>(Resource.Id.userpicturecommenttext3);
                     viewmore = view.FindViewById<TextView>(Resource.Id.viewmore);
                     viewmore.Visibility = ViewStates.Gone;
-                    LinearLayout mn = View.FindViewById<LinearLayout>(Resource.Id.commentLL);
+                    LinearLayout commentSection = View.FindViewById<LinearLayout>(Resource.Id.commentLL);
                     
-                    mn.Click += delegate
+                    commentSection.Click += delegate
                     {
                         ((MainActivity)Activity).OpenCommentFullscreen(this, id.ToString());
                     };
@@ -217,9 +217,9 @@ namespace BelveDex
                     shareButton.Click += delegate
                     {
                         Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                        ShareArticle_dialog shp = new ShareArticle_dialog(text_text.Text, name);
+                        ShareArticle_dialog dialog = new ShareArticle_dialog(text_text.Text, name);
                         
-                        shp.Show(transaction, "dialogshare");
+                        dialog.Show(transaction, "dialogshare");
                         
                     };
 
@@ -247,23 +247,23 @@ namespace BelveDex
                         }
                     };
 
-                    string pegu = category;
+                    string categoryName = category;
                     if (category == "Botika")
-                        pegu = "Botika Na Warda";
+                        categoryName = "Botika Na Warda";
                     if (category == "Number")
-                        pegu = "Wega di number";
+                        categoryName = "Wega di number";
                     if (category == "Karnaval")
-                        pegu = "Karnaval 2019";
+                        categoryName = "Karnaval 2019";
 
-                    text_ex.Text = date + " | " + pegu;
+                    text_ex.Text = date + " | " + categoryName;
 
                     await loadcomments();
                     await sakapicnan();
 
-                    RelativeLayout m = View.FindViewById<RelativeLayout>(Resource.Id.loadingpic);
-                    m.Visibility = ViewStates.Gone;
-                    ScrollView n = View.FindViewById<ScrollView>(Resource.Id.bodydisplay);
-                    n.Visibility = ViewStates.Visible;
+                    RelativeLayout loading = View.FindViewById<RelativeLayout>(Resource.Id.loadingpic);
+                    loading.Visibility = ViewStates.Gone;
+                    ScrollView body = View.FindViewById<ScrollView>(Resource.Id.bodydisplay);
+                    body.Visibility = ViewStates.Visible;
 
                     try
                     {
@@ -291,13 +291,13 @@ namespace BelveDex
                                         }
 
 
-                                        LinearLayout lm = view.FindViewById<LinearLayout>(Resource.Id.attach);
-                                        lm.Visibility = ViewStates.Visible;
-                                        lm.Click += delegate
+                                        LinearLayout attachments = view.FindViewById<LinearLayout>(Resource.Id.attach);
+                                        attachments.Visibility = ViewStates.Visible;
+                                        attachments.Click += delegate
                                         {
                                             Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                            attachment_download_dialog lord = new attachment_download_dialog(mitems);
-                                            lord.Show(transaction, "attachdialog");
+                                            attachment_download_dialog dialog = new attachment_download_dialog(mitems);
+                                            dialog.Show(transaction, "attachdialog");
                                         };
                                     }
 
@@ -334,36 +334,31 @@ namespace BelveDex
             try
             {
 
-                Bitmap imageBitmap = await GetImageBitmapFromUrl(new Uri(piclink));
-                bit = imageBitmap;
+                bit = await GetImageBitmapFromUrl(new Uri(piclink));
                 img.SetImageBitmap(bit);
 
                 if (adsstrings[0] != "0" && adsstrings[0] != "" && adsstrings != null)
                 {
-                    Bitmap imageBitmapads = await GetImageBitmapFromUrl(new Uri(adsstrings[2]));
-                    Bitmap bitads = imageBitmapads;
-                    localads.SetImageBitmap(bitads);
+                    Bitmap picture = await GetImageBitmapFromUrl(new Uri(adsstrings[2]));
+                    localads.SetImageBitmap(picture);
                 }
 
                 if (numcomments >= 1 && compic[0] != "")
                 {
-                    Bitmap imageBitmapass = await GetImageBitmapFromUrl(new Uri(compic[0]));
-                    Bitmap bissass = imageBitmapass;
-                    com_image.SetImageBitmap(bissass);
+                    Bitmap picture = await GetImageBitmapFromUrl(new Uri(compic[0]));
+                    com_image.SetImageBitmap(picture);
                 }
 
                 if (numcomments >= 2 && compic[1] != "")
                 {
-                    Bitmap imageBitmapassa = await GetImageBitmapFromUrl(new Uri(compic[1]));
-                    Bitmap bissassa = imageBitmapassa;
-                    com_image2.SetImageBitmap(bissassa);
+                    Bitmap picture = await GetImageBitmapFromUrl(new Uri(compic[1]));
+                    com_image2.SetImageBitmap(picture);
 
                 }
                 if (numcomments >= 3 && compic[2] != "")
                 {
-                    Bitmap imageBitmapaew = await GetImageBitmapFromUrl(new Uri(compic[2]));
-                    Bitmap bissassw = imageBitmapaew;
-                    com_image3.SetImageBitmap(bissassw);
+                    Bitmap picture = await GetImageBitmapFromUrl(new Uri(compic[2]));
+                    com_image3.SetImageBitmap(picture);
                 }
             }
             catch
@@ -407,8 +402,8 @@ namespace BelveDex
                                           if (compic[0] != "")
                                           {
                                               Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                              Android.Support.V4.App.DialogFragment rono = new comment_photo_dialog(compic[0]);
-                                              rono.Show(transaction, "picture_dialog");
+                                              Android.Support.V4.App.DialogFragment dialog = new comment_photo_dialog(compic[0]);
+                                              dialog.Show(transaction, "picture_dialog");
                                           }
                                       };
                                 }
@@ -425,8 +420,8 @@ namespace BelveDex
                                           if (compic[1] != "")
                                           {
                                               Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                              Android.Support.V4.App.DialogFragment rono = new comment_photo_dialog(compic[1]);
-                                              rono.Show(transaction, "picture_dialog");
+                                              Android.Support.V4.App.DialogFragment dialog = new comment_photo_dialog(compic[1]);
+                                              dialog.Show(transaction, "picture_dialog");
                                           }
                                       };
                                 }
@@ -443,8 +438,8 @@ namespace BelveDex
                                           if (compic[2] != "")
                                           {
                                               Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                              Android.Support.V4.App.DialogFragment rono = new comment_photo_dialog(compic[2]);
-                                              rono.Show(transaction, "picture_dialog");
+                                              Android.Support.V4.App.DialogFragment dialog = new comment_photo_dialog(compic[2]);
+                                              dialog.Show(transaction, "picture_dialog");
                                           }
                                       };
 
@@ -452,8 +447,8 @@ namespace BelveDex
                                     viewmore.Click += delegate
                                      {
                                          Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                         Android.Support.V4.App.DialogFragment rono = new comments_dialog(id);
-                                         rono.Show(transaction, "dialog");
+                                         Android.Support.V4.App.DialogFragment dialog = new comments_dialog(id);
+                                         dialog.Show(transaction, "dialog");
                                      };
                                 }
 
@@ -525,8 +520,8 @@ namespace BelveDex
                             if (compic[0] != "")
                             {
                                 Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                Android.Support.V4.App.DialogFragment rono = new comment_photo_dialog(compic[0]);
-                                rono.Show(transaction, "picture_dialog");
+                                Android.Support.V4.App.DialogFragment dialog = new comment_photo_dialog(compic[0]);
+                                dialog.Show(transaction, "picture_dialog");
                             }
                         };
                     }
@@ -543,8 +538,8 @@ namespace BelveDex
                            if (compic[1] != "")
                            {
                                Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                               Android.Support.V4.App.DialogFragment rono = new comment_photo_dialog(compic[1]);
-                               rono.Show(transaction, "picture_dialog");
+                               Android.Support.V4.App.DialogFragment dialog = new comment_photo_dialog(compic[1]);
+                               dialog.Show(transaction, "picture_dialog");
                            }
                        };
                     }
@@ -561,8 +556,8 @@ namespace BelveDex
                               if (compic[2] != "")
                               {
                                   Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                  Android.Support.V4.App.DialogFragment rono = new comment_photo_dialog(compic[2]);
-                                  rono.Show(transaction, "picture_dialog");
+                                  Android.Support.V4.App.DialogFragment dialog = new comment_photo_dialog(compic[2]);
+                                  dialog.Show(transaction, "picture_dialog");
                               }
                           };
 
@@ -570,8 +565,8 @@ namespace BelveDex
                         viewmore.Click += delegate
                         {
                             Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                            Android.Support.V4.App.DialogFragment rono = new comments_dialog(id);
-                            rono.Show(transaction, "dialog");
+                            Android.Support.V4.App.DialogFragment dialog = new comments_dialog(id);
+                            dialog.Show(transaction, "dialog");
                         };
                     }
 
@@ -580,23 +575,20 @@ namespace BelveDex
                     {
                         if (numcomments >= 1 && compic[0] != "")
                         {
-                            Bitmap imageBitmapass = await GetImageBitmapFromUrl(new Uri(compic[0]));
-                            Bitmap bissass = imageBitmapass;
-                            com_image.SetImageBitmap(bissass);
+                            Bitmap picture = await GetImageBitmapFromUrl(new Uri(compic[0]));
+                            com_image.SetImageBitmap(picture);
                         }
 
                         if (numcomments >= 2 && compic[1] != "")
                         {
-                            Bitmap imageBitmapassa = await GetImageBitmapFromUrl(new Uri(compic[1]));
-                            Bitmap bissassa = imageBitmapassa;
-                            com_image2.SetImageBitmap(bissassa);
+                            Bitmap picture = await GetImageBitmapFromUrl(new Uri(compic[1]));
+                            com_image2.SetImageBitmap(picture);
 
                         }
                         if (numcomments >= 3 && compic[2] != "")
                         {
-                            Bitmap imageBitmapaew = await GetImageBitmapFromUrl(new Uri(compic[2]));
-                            Bitmap bissassw = imageBitmapaew;
-                            com_image3.SetImageBitmap(bissassw);
+                            Bitmap picture = await GetImageBitmapFromUrl(new Uri(compic[2]));
+                            com_image3.SetImageBitmap(picture);
                         }
                     }
                     catch
@@ -622,19 +614,19 @@ namespace BelveDex
 
                 if (e.Error == null)
                 {
-                    separatedStringgs = e.Result.Split(new[] { "<br>" }, StringSplitOptions.None);
+                    separatedStrings = e.Result.Split(new[] { "<br>" }, StringSplitOptions.None);
 
                     picCount = 1;
                     realpic = new string[3];
                     compic = new string[3];
 
-                    name = separatedStringgs[0];
-                    piclink = separatedStringgs[2];
-                    text = separatedStringgs[1];
-                    date = separatedStringgs[4];
-                    category = separatedStringgs[5];
-                    vidl = separatedStringgs[3];
-                    realpic[0] = "";                    realpic[1] = "";                    headhead = separatedStringgs[(separatedStringgs.Length - 1)];
+                    name = separatedStrings[0];
+                    piclink = separatedStrings[2];
+                    text = separatedStrings[1];
+                    date = separatedStrings[4];
+                    category = separatedStrings[5];
+                    vidl = separatedStrings[3];
+                    realpic[0] = "";                    realpic[1] = "";                    headhead = separatedStrings[(separatedStrings.Length - 1)];
 
 
                     using (var client = new WebClient())
