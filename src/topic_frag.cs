@@ -73,7 +73,7 @@ namespace BelveDex
         public bool wait;
         private SwipeRefreshLayout refresher;
         public int highestid;
-        public void setanim(GifImageView Impli)
+        public void setanim(GifImageView gif)
         {
             Android.Content.Res.AssetManager assets = Context.Assets;
             byte[] bytes;
@@ -86,8 +86,8 @@ namespace BelveDex
                 }
             }
 
-            Impli.SetBytes(bytes);
-            Impli.StartAnimation();
+            gif.SetBytes(bytes);
+            gif.StartAnimation();
         }
       public override void OnCreate(Bundle savedInstanceState)
         {
@@ -112,11 +112,11 @@ namespace BelveDex
             ISharedPreferences pref = Application.Context.GetSharedPreferences("MyApp", FileCreationMode.Private);
             string name = pref.GetString("name", "Anonimo");
             string deviceid = pref.GetString("deviceid", "0");
-            string imagesu = pref.GetString("image_url", "");
-            string deviceidu = pref.GetString("highstid", "0");
-            highestid = Convert.ToInt32(deviceidu);
+            string imageurl = pref.GetString("image_url", "");
+            string savedhighest = pref.GetString("highstid", "0");
+            highestid = Convert.ToInt32(savedhighest);
             mitems = new List<TopicClass>();
-            mitems.Add(new TopicClass {type = "header",name = name, imageString = imagesu});
+            mitems.Add(new TopicClass {type = "header",name = name, imageString = imageurl});
             bitys = new List<Bitmap>();
             bitys.Add(null);
             mlistview = view.FindViewById<ListView>(Resource.Id.list_data_view2);
@@ -241,11 +241,11 @@ namespace BelveDex
 
                             }
                     }
-                    RelativeLayout laoding5 = View.FindViewById<RelativeLayout>(Resource.Id.relative_for_loading_something);
-                    laoding5.Visibility = ViewStates.Gone;
+                    RelativeLayout loading = View.FindViewById<RelativeLayout>(Resource.Id.relative_for_loading_something);
+                    loading.Visibility = ViewStates.Gone;
 
-                    LinearLayout cointainer = View.FindViewById<LinearLayout>(Resource.Id.bot_container_linear);
-                    cointainer.Visibility = ViewStates.Visible;
+                    LinearLayout container = View.FindViewById<LinearLayout>(Resource.Id.bot_container_linear);
+                    container.Visibility = ViewStates.Visible;
                     if (times > 5)
                     {
                         using WebClient client = new WebClient();
@@ -302,10 +302,10 @@ namespace BelveDex
                 string[] separatedString = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
 
                 System.Random rand = new System.Random();
-                int change = rand.Next(min + 1, min + 3);
+                int adposition = rand.Next(min + 1, min + 3);
                 if (separatedString[0] != "0")
                 {
-                    mitems.Insert(change, new TopicClass
+                    mitems.Insert(adposition, new TopicClass
                     {
                         adsize = separatedString[5],
                         img_link = separatedString[2],
@@ -317,8 +317,8 @@ namespace BelveDex
                         cat = separatedString[3],
 
                     });
-                    bitys.Insert(change, null);
-                    LoadAndShowAdsImages(change);   
+                    bitys.Insert(adposition, null);
+                    LoadAndShowAdsImages(adposition);   
                     loadimages(min);
                     if (Activity != null)
                     {
@@ -466,14 +466,13 @@ namespace BelveDex
 
             using HttpClient httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
 
-            using HttpResponseMessage result1 = await httpClient.GetAsync(url).ConfigureAwait(false);
-            HttpResponseMessage imageResponse = result1;
+            using HttpResponseMessage imageResponse = await httpClient.GetAsync(url).ConfigureAwait(false);
             if (imageResponse.IsSuccessStatusCode)
             {
                 using (var data = await imageResponse.Content.ReadAsStreamAsync().ConfigureAwait(false))
                 {
-                   var imageBitmapo =  await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
-                   return imageBitmapo;
+                   var picture =  await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
+                   return picture;
                 }
             }
             return imageBitmap;
