@@ -211,10 +211,10 @@ namespace BelveDex
             base.OnActivityCreated(savedInstanceState);
             if (risenobo)
             {
-                topic_comments_dialog new1 = (topic_comments_dialog)FragmentManager.FindFragmentByTag("dialog");
-                if (new1 != null)
+                topic_comments_dialog dialog = (topic_comments_dialog)FragmentManager.FindFragmentByTag("dialog");
+                if (dialog != null)
                 {
-                    new1.Dismiss();
+                    dialog.Dismiss();
                 }
             }
         }
@@ -247,8 +247,8 @@ namespace BelveDex
             Dialog.Window.RequestFeature(WindowFeatures.NoTitle);
             var view = inflater.Inflate(Resource.Layout.topic_comments, container, false);
             var list = view.FindViewById<ListView>(Resource.Id.listView1);
-            var gifla = view.FindViewById<GifImageView>(Resource.Id.gif);
-            setanim(gifla);
+            var gif = view.FindViewById<GifImageView>(Resource.Id.gif);
+            setanim(gif);
             comments = new List<comments_base>();
             try
             {
@@ -290,19 +290,19 @@ namespace BelveDex
                 }
                 adapter = new comments_adapter(this.Context, comments);
                 list.Adapter = adapter;
-                var pros = view.FindViewById<RelativeLayout>(Resource.Id.relativeLayout1);
-                pros.Visibility = ViewStates.Gone;
-                var listas = view.FindViewById<LinearLayout>(Resource.Id.linearLayoutg);
-                listas.Visibility = ViewStates.Visible;
+                var loading = view.FindViewById<RelativeLayout>(Resource.Id.relativeLayout1);
+                loading.Visibility = ViewStates.Gone;
+                var listlayout = view.FindViewById<LinearLayout>(Resource.Id.linearLayoutg);
+                listlayout.Visibility = ViewStates.Visible;
 
             }
             catch (Exception e) when (e is InvalidCastException || e is WebException)
             {
                 Toast.MakeText(this.Context, "There is no internet connection available", ToastLength.Short).Show();
-                topic_comments_dialog new1 = (topic_comments_dialog)FragmentManager.FindFragmentByTag("dialog");
-                if (new1 != null)
+                topic_comments_dialog dialog = (topic_comments_dialog)FragmentManager.FindFragmentByTag("dialog");
+                if (dialog != null)
                 {
-                    new1.Dismiss();
+                    dialog.Dismiss();
                 }
             }
             return view;
@@ -336,19 +336,17 @@ namespace BelveDex
         {
             try
             {
-                using var handler = new System.Net.Http.HttpClient(new ModernHttpClient.NativeMessageHandler());
-                HttpResponseMessage request;
+                using var httpClient = new System.Net.Http.HttpClient(new ModernHttpClient.NativeMessageHandler());
                 // ConfigureAwait(false) lets the download and decode continue off the UI thread.
                 // That is why the caller posts NotifyDataSetChanged back through RunOnUiThread.
-                using var response = await handler.GetAsync(url).ConfigureAwait(false);
-                request = response;
+                using var response = await httpClient.GetAsync(url).ConfigureAwait(false);
 
-                if (request.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
-                    using (Stream data = await request.Content.ReadAsStreamAsync().ConfigureAwait(false))
+                    using (Stream data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     {
-                        Bitmap s = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
-                        return s;
+                        Bitmap picture = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
+                        return picture;
                     }
                 }
             }
@@ -481,14 +479,14 @@ namespace BelveDex
                 }
                 // The last digit of each side is replaced with 0, so 533 becomes 530 and 400 stays
                 // 400.
-                string suv = width.ToString();
-                suv = suv.Substring(0, suv.Length - 1);
-                suv += "0";
-                width = Convert.ToInt32(suv);
-                suv = height.ToString();
-                suv = suv.Substring(0, suv.Length - 1);
-                suv += "0";
-                height = Convert.ToInt32(suv);
+                string size = width.ToString();
+                size = size.Substring(0, size.Length - 1);
+                size += "0";
+                width = Convert.ToInt32(size);
+                size = height.ToString();
+                size = size.Substring(0, size.Length - 1);
+                size += "0";
+                height = Convert.ToInt32(size);
                 string links = "";
                 // The picture shown in the ImageView is what gets uploaded, scaled to the rounded
                 // size and saved as JPEG at quality 100.
