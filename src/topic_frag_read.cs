@@ -105,8 +105,8 @@ namespace BelveDex
         {
             View view = inflater.Inflate(Resource.Layout.topic_read, container, false);
 
-            GifImageView g = view.FindViewById<GifImageView>(Resource.Id.loadinggif);
-            setanim(g);
+            GifImageView gif = view.FindViewById<GifImageView>(Resource.Id.loadinggif);
+            setanim(gif);
             if (!somethingwrong)
             {
                 try
@@ -145,18 +145,18 @@ namespace BelveDex
                     date = separatedStringgs[3];
                     UrlTopicStarterPicture = separatedStringgs[1];
                     topicStarterName = separatedStringgs[4];
-                    var vahiddid = separatedStringgs[6];
+                    var ownerdeviceid = separatedStringgs[6];
 
-                    var yourtopiccc = View.FindViewById<LinearLayout>(Resource.Id.closetopicc);
-                    var clotopicc = View.FindViewById<Button>(Resource.Id.welcome_x4);
+                    var ownerpanel = View.FindViewById<LinearLayout>(Resource.Id.closetopicc);
+                    var editbutton = View.FindViewById<Button>(Resource.Id.welcome_x4);
                     
-                    if (vahiddid != "" && vahiddid != "0")
+                    if (ownerdeviceid != "" && ownerdeviceid != "0")
                     {
-                        var hidd = ((MainActivity)Activity).GetDeviceId();
-                        if (hidd.Trim() == vahiddid.Trim())
+                        var deviceid = ((MainActivity)Activity).GetDeviceId();
+                        if (deviceid.Trim() == ownerdeviceid.Trim())
                         {
-                            yourtopiccc.Visibility = ViewStates.Visible;
-                            clotopicc.Click += delegate 
+                            ownerpanel.Visibility = ViewStates.Visible;
+                            editbutton.Click += delegate 
                             {
                                 ((MainActivity)Activity).addfragment(new topic_edit_post(id.ToString()), "topicedit");
                             };
@@ -168,14 +168,14 @@ namespace BelveDex
                     thetext = View.FindViewById<TextView>(Resource.Id.divider2_13);
                     comment = View.FindViewById<TextView>(Resource.Id.commentl);
                     topicppic = View.FindViewById<ImageView>(Resource.Id.divider_6);
-                    ((View)topicppic).Visibility = ViewStates.Gone;
+                    topicppic.Visibility = ViewStates.Gone;
 
                     CreatedLabel = View.FindViewById<TextView>(Resource.Id.divider_7);
                     CreatedLabel.Text = "This topic created on " + date;
 
                     
-                    var callcommently = View.FindViewById<LinearLayout>(Resource.Id.divider2_6);
-                    callcommently.Click += delegate
+                    var commentprompt = View.FindViewById<LinearLayout>(Resource.Id.divider2_6);
+                    commentprompt.Click += delegate
                     {
                         ((MainActivity)Activity).OpenCommentFullscreen(this, id.ToString());
                     };
@@ -183,26 +183,26 @@ namespace BelveDex
                     
 
                     commentslayy = View.FindViewById<LinearLayout>(Resource.Id.divider2_9);
-                    ((View)commentslayy).Visibility = ViewStates.Gone;
+                    commentslayy.Visibility = ViewStates.Gone;
 
 
                     //comment1
                     CommentBlock1 = View.FindViewById<LinearLayout>(Resource.Id.comment_f);
-                    ((View)CommentBlock1).Visibility = ViewStates.Gone;
+                    CommentBlock1.Visibility = ViewStates.Gone;
                     comment_txt = View.FindViewById<TextView>(Resource.Id.comment_text);
                     date_txt = View.FindViewById<TextView>(Resource.Id.comment_date);
                     nam_txt = View.FindViewById<TextView>(Resource.Id.comment_name);
                     com_image = View.FindViewById<ImageView>(Resource.Id.comment_ff);
                     // comment2
                     CommentBlock2 = View.FindViewById<LinearLayout>(Resource.Id.comment2_f);
-                    ((View)CommentBlock2).Visibility = ViewStates.Gone;
+                    CommentBlock2.Visibility = ViewStates.Gone;
                     comment2_txt = View.FindViewById<TextView>(Resource.Id.comment2_text);
                     date2_txt = View.FindViewById<TextView>(Resource.Id.comment2_date);
                     nam2_txt = View.FindViewById<TextView>(Resource.Id.comment2_name);
                     com_image2 = View.FindViewById<ImageView>(Resource.Id.comment2_ff);
                     // comment3
                     CommentBlock3 = View.FindViewById<LinearLayout>(Resource.Id.comment3_f);
-                    ((View)CommentBlock3).Visibility = ViewStates.Gone;
+                    CommentBlock3.Visibility = ViewStates.Gone;
                     comment3_txt = View.FindViewById<TextView>(Resource.Id.comment3_text);
                     date3_txt = View.FindViewById<TextView>(Resource.Id.comment3_date);
                     nam3_txt = View.FindViewById<TextView>(Resource.Id.comment3_name);
@@ -210,7 +210,7 @@ namespace BelveDex
 
                     // view more
                     viewmore = View.FindViewById<TextView>(Resource.Id.viewmore);
-                    ((View)viewmore).Visibility = ViewStates.Gone;
+                    viewmore.Visibility = ViewStates.Gone;
                     profilepic = View.FindViewById<ImageView>(Resource.Id.divider2_3);
 
                     topicname.Text = name;
@@ -244,12 +244,12 @@ namespace BelveDex
                     txtad.Text = adsstrings.Length > 4 ? adsstrings[4] : "";
                     if (txtad.Text.Trim() == "")
                     {
-                        ((View)txtad).Visibility = ViewStates.Gone;
+                        txtad.Visibility = ViewStates.Gone;
                     }
 
 
                     localads = View.FindViewById<ImageView>(Resource.Id.divider2_8);
-                    ((View)localads).Click += delegate
+                    localads.Click += delegate
                     {
                         if (adsstrings.Length > 3 && adsstrings[3] != "")
                         {
@@ -263,10 +263,10 @@ namespace BelveDex
                         ViewGroup.LayoutParams layoutParams = localads.LayoutParameters;
                         layoutParams.Height = ConvertDpIntoPx(Context, 175);
                     }
-                    RelativeLayout norm = View.FindViewById<RelativeLayout>(Resource.Id.divider2_7);
-                    ((View)norm).Visibility = ViewStates.Gone;
-                    RelativeLayout komentt = View.FindViewById<RelativeLayout>(Resource.Id.divider2_lyy);
-                    ((View)komentt).Visibility = ViewStates.Visible;
+                    RelativeLayout loading = View.FindViewById<RelativeLayout>(Resource.Id.divider2_7);
+                    loading.Visibility = ViewStates.Gone;
+                    RelativeLayout content = View.FindViewById<RelativeLayout>(Resource.Id.divider2_lyy);
+                    content.Visibility = ViewStates.Visible;
                     loadpicads();
                 }
             }
@@ -309,8 +309,8 @@ namespace BelveDex
                                         comment_txt.Text = separatedString[1];
                                         date_txt.Text = separatedString[2];
                                         compic_url[0] = separatedString[4];
-                                        ((View)CommentBlock1).Visibility = ViewStates.Visible;
-                                        ((View)commentslayy).Visibility = ViewStates.Visible;
+                                        CommentBlock1.Visibility = ViewStates.Visible;
+                                        commentslayy.Visibility = ViewStates.Visible;
                                     }
                                     if (num >= 2)
                                     {
@@ -318,7 +318,7 @@ namespace BelveDex
                                         comment2_txt.Text = separatedString[5];
                                         date2_txt.Text = separatedString[6];
                                         compic_url[1] = separatedString[8];
-                                        ((View)CommentBlock2).Visibility = ViewStates.Visible;
+                                        CommentBlock2.Visibility = ViewStates.Visible;
                                     }
 
                                     if (num >= 3)
@@ -327,8 +327,8 @@ namespace BelveDex
                                         comment3_txt.Text = separatedString[9];
                                         date3_txt.Text = separatedString[10];
                                         compic_url[2] = separatedString[12];
-                                        ((View)CommentBlock3).Visibility = ViewStates.Visible;
-                                        ((View)viewmore).Visibility = ViewStates.Visible;
+                                        CommentBlock3.Visibility = ViewStates.Visible;
+                                        viewmore.Visibility = ViewStates.Visible;
 
                                         viewmore.Click += OpenCommentsDialog;
                                     }
@@ -365,7 +365,7 @@ namespace BelveDex
             {
                 if (separatedStringgs[5] != null && separatedStringgs[5] != "0" && separatedStringgs[5] != "" && separatedStringgs[5] != "-1")
                 {
-                    ((View)topicppic).Visibility = ViewStates.Visible;
+                    topicppic.Visibility = ViewStates.Visible;
                     var imageBitmap = await GetImageBitmapFromUrl(new Uri(separatedStringgs[5]));
                     topicppic.SetImageBitmap(imageBitmap);
                     topicppic.PostInvalidate();
@@ -377,7 +377,7 @@ namespace BelveDex
 
                 }
                 else
-                ((View)topicppic).Visibility = ViewStates.Gone;
+                topicppic.Visibility = ViewStates.Gone;
             }
             catch { }
             
@@ -449,10 +449,10 @@ namespace BelveDex
             {
                 
                 using var httpClient = new HttpClient(new NativeMessageHandler());
-                using var imageBytes = await httpClient.GetAsync(url).ConfigureAwait(false);
-                if (imageBytes.IsSuccessStatusCode)
+                using var response = await httpClient.GetAsync(url).ConfigureAwait(false);
+                if (response.IsSuccessStatusCode)
                 {
-                    using (var data = await imageBytes.Content.ReadAsStreamAsync().ConfigureAwait(false))
+                    using (var data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     {
                         var imageBitmap = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
                         return imageBitmap;
@@ -467,8 +467,8 @@ namespace BelveDex
 		private void OpenCommentsDialog(object sender, EventArgs e)
 		{
 			FragmentTransaction transaction = this.FragmentManager.BeginTransaction();
-			DialogFragment editNameDialog = new topic_comments_dialog(Convert.ToInt32(id));
-			editNameDialog.Show(transaction, "dialog");
+			DialogFragment dialog = new topic_comments_dialog(Convert.ToInt32(id));
+			dialog.Show(transaction, "dialog");
 		}
 	}
 }
