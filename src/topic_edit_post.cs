@@ -63,11 +63,11 @@ namespace BelveDex
             nomber = view.FindViewById<EditText>(Resource.Id.topic_post_create_name_edit_text);
             description = view.FindViewById<EditText>(Resource.Id.topic_post_create_description_edit_text);
             post = view.FindViewById<Button>(Resource.Id.topic_post_create_post_btn);
-            Button image = view.FindViewById<Button>(Resource.Id.topic_post_create_select_photo_btn);
+            Button selectpic = view.FindViewById<Button>(Resource.Id.topic_post_create_select_photo_btn);
             imageloaded = false;
             theimage = view.FindViewById<ImageView>(Resource.Id.imageView24);
-            TextView titleo = view.FindViewById<TextView>(Resource.Id.textView21);
-            titleo.Text = "Modifika post";
+            TextView title = view.FindViewById<TextView>(Resource.Id.textView21);
+            title.Text = "Modifika post";
             LinearLayout icone = view.FindViewById<LinearLayout>(Resource.Id.icone);
             icone.Visibility = ViewStates.Visible;
             Button delete = view.FindViewById<Button>(Resource.Id.delete);
@@ -87,7 +87,7 @@ namespace BelveDex
                  ((MainActivity)Activity).addfragment(new nointa(), "nointernet");
              }
             };
-            image.Click += (object a,EventArgs b) => {
+            selectpic.Click += (object a,EventArgs b) => {
               ((MainActivity) Activity).topiceditpost = this;
               Intent intent = new Intent();
               intent.SetType("image/*");
@@ -199,7 +199,7 @@ namespace BelveDex
              post.Enabled = false;
              using (WebClient client = new WebClient())
              {
-                 ISharedPreferences idu = Application.Context.GetSharedPreferences("MyApp", FileCreationMode.Private);
+                 ISharedPreferences prefs = Application.Context.GetSharedPreferences("MyApp", FileCreationMode.Private);
                  using HttpClient httpClient = new HttpClient(new ModernHttpClient.NativeMessageHandler());
                  MultipartFormDataContent content = new MultipartFormDataContent();
                  if (imageloaded)
