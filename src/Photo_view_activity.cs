@@ -26,8 +26,8 @@ namespace BelveDex
     public class Photo_view_activity : AppCompatActivity
     {
         public float startX;
-        public float webViewWidth;
-        public LinearLayout lina;
+        public float layoutWidth;
+        public LinearLayout layout;
         public PhotoView photoView;
 
         int amountofpics;
@@ -49,7 +49,7 @@ namespace BelveDex
             index = 1;
 
 
-            lina = FindViewById<LinearLayout>(Resource.Id.blkArts);
+            layout = FindViewById<LinearLayout>(Resource.Id.blkArts);
             photoView = FindViewById<PhotoView>(Resource.Id.imageViewPic);
 
             string albumid = Intent.GetStringExtra("albumid");
@@ -63,9 +63,8 @@ namespace BelveDex
                     {
                         if (ee.Error == null)
                         {
-                            string[] newmems = ee.Result.Split(new string[] { "<br/>" }, StringSplitOptions.None);
+                            separatedString = ee.Result.Split(new string[] { "<br/>" }, StringSplitOptions.None);
 
-                            separatedString = newmems;
                             // The reply has three entries that are not pictures, so for example 8
                             // pieces give pictures 1 to 5.
                             amountofpics = separatedString.Length - 3;
@@ -97,14 +96,14 @@ namespace BelveDex
             if (ev.Action == MotionEventActions.Down)
             {
 
-                webViewWidth = lina.Width;
+                layoutWidth = layout.Width;
                 startX = ev.GetX();
             }
 
             if (ev.Action == MotionEventActions.Up)
             {
                 float deltaX = ev.GetX() - startX;
-                float threshold = webViewWidth / 2;
+                float threshold = layoutWidth / 2;
                 // A single & evaluates both sides; photoView is a field, so checking amountofpics
                 // is harmless.
                 if (photoView != null & amountofpics > 0)
@@ -162,13 +161,12 @@ namespace BelveDex
             try
             {
                 photoView.SetImageResource(Resource.Drawable.Loading_I_T);
-                Bitmap loaded = await GetImageBitmapFromUrl(new Uri("http://news-portal.example/news/" + separatedString[ind]), ct);
+                Bitmap picture = await GetImageBitmapFromUrl(new Uri("http://news-portal.example/news/" + separatedString[ind]), ct);
                 // Checked after the await because the inner helper swallows cancellation and
                 // returns null.
                 ct.ThrowIfCancellationRequested();
-                Bitmap shown = loaded;
                 ct.ThrowIfCancellationRequested();
-                photoView.SetImageBitmap(shown);
+                photoView.SetImageBitmap(picture);
             }
             catch
             {
@@ -185,10 +183,10 @@ namespace BelveDex
             try
             {
                 using HttpClient httpClient = new HttpClient(new NativeMessageHandler());
-                using var imageBytes = await httpClient.GetAsync(url, ct).ConfigureAwait(false);
-                if (imageBytes.IsSuccessStatusCode)
+                using var response = await httpClient.GetAsync(url, ct).ConfigureAwait(false);
+                if (response.IsSuccessStatusCode)
                 {
-                    using (var data = await imageBytes.Content.ReadAsStreamAsync().ConfigureAwait(false))
+                    using (var data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     {
                         Bitmap imageBitmap = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
                         return imageBitmap;

@@ -53,11 +53,11 @@ namespace BelveDex
         }
 
 
-        public void setanim(GifImageView a)
+        public void setanim(GifImageView gif)
         {
-            AssetManager instrdin = this.Context.Assets;
+            AssetManager assets = this.Context.Assets;
             byte[] lbytes;
-            using (var streamReader = new StreamReader(instrdin.Open("loadinggg.gif")))
+            using (var streamReader = new StreamReader(assets.Open("loadinggg.gif")))
             {
                 using (var memstream = new MemoryStream())
                 {
@@ -65,8 +65,8 @@ namespace BelveDex
                     lbytes = memstream.ToArray();
                 }
             }
-            a.SetBytes(lbytes);
-            a.StartAnimation();
+            gif.SetBytes(lbytes);
+            gif.StartAnimation();
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -128,18 +128,18 @@ namespace BelveDex
         {
             try
             {
-                for (int tjjj = st; tjjj < mitems.Count; tjjj++)
+                for (int i = st; i < mitems.Count; i++)
                 {
-                    if (mitems[tjjj].Image == null)
+                    if (mitems[i].Image == null)
                     {
-                        if (mitems[tjjj].img_link != "" && mitems[tjjj].img_link != null)
+                        if (mitems[i].img_link != "" && mitems[i].img_link != null)
                         {
-                            Uri frox = new Uri(mitems[tjjj].img_link);
-                            Bitmap grs = await GetImageBitmapFromUrl(frox);
+                            Uri link = new Uri(mitems[i].img_link);
+                            Bitmap picture = await GetImageBitmapFromUrl(link);
                             // bitys has the same indexes as mitems because every added item also
                             // adds a null slot.
-                            bitys[tjjj] = grs;
-                            mitems[tjjj].Image = bitys[tjjj];
+                            bitys[i] = picture;
+                            mitems[i].Image = bitys[i];
                             if (Activity != null)
                             {
                                 Activity.RunOnUiThread(() => {
@@ -162,10 +162,10 @@ namespace BelveDex
             try
             {
                 using HttpClient httpClient = new HttpClient(new NativeMessageHandler());
-                using var imageBytes = await httpClient.GetAsync(url).ConfigureAwait(false);
-                if (imageBytes.IsSuccessStatusCode)
+                using var response = await httpClient.GetAsync(url).ConfigureAwait(false);
+                if (response.IsSuccessStatusCode)
                 {
-                    using (var data = await imageBytes.Content.ReadAsStreamAsync().ConfigureAwait(false))
+                    using (var data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     {
                         Bitmap imageBitmap = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
                         return imageBitmap;
@@ -274,8 +274,8 @@ namespace BelveDex
 
                     }
 
-                    RelativeLayout relData = View.FindViewById<RelativeLayout>(Resource.Id.loadingPanel);
-                    relData.Visibility = ViewStates.Gone;
+                    RelativeLayout loadingPanel = View.FindViewById<RelativeLayout>(Resource.Id.loadingPanel);
+                    loadingPanel.Visibility = ViewStates.Gone;
 
                     GridView gridView = View.FindViewById<GridView>(Resource.Id.gridView);
                     gridView.Visibility = ViewStates.Visible;
