@@ -20,7 +20,7 @@ namespace BelveDex
         ImageView chatHead;
         ImageView delete_thing, pida;
         TextView chtext;
-        LinearLayout fl,layout2;
+        LinearLayout floatingView,layout2;
 
         public string MessageText;
         WindowManagerLayoutParams param, dele,paratxt,delete_par;
@@ -49,7 +49,7 @@ namespace BelveDex
                 cijfer = 0;
 
                 AudioManager audio = (AudioManager)base.GetSystemService(Context.AudioService);
-                int soundd = Resource.Raw.alert;
+                int sound = Resource.Raw.alert;
 
                 ISharedPreferences prefz = Android.App.Application.Context.GetSharedPreferences("MyApp", FileCreationMode.Private);
                 string psound = "";
@@ -58,13 +58,13 @@ namespace BelveDex
                 ssound = prefz.GetString("softtone", "0");//softtone
                 if (ssound == "1")
                 {
-                    soundd = Resource.Raw.softsound;//softtone
+                    sound = Resource.Raw.softsound;//softtone
                 }
-                int urgentt = MessageText.IndexOf("<urgent>");
-                if (urgentt != -1)
+                int urgent = MessageText.IndexOf("<urgent>");
+                if (urgent != -1)
                 {
                     MessageText = MessageText.Replace("<urgent>", "");
-                    Player = MediaPlayer.Create(this, soundd);
+                    Player = MediaPlayer.Create(this, sound);
                     Player.Looping = false;
                     Player.Start();
                 }
@@ -73,28 +73,25 @@ namespace BelveDex
                     if (audio.RingerMode == RingerMode.Normal)
                     {
 
-                        Player = MediaPlayer.Create(this, soundd);
+                        Player = MediaPlayer.Create(this, sound);
                         Player.Looping = false;
                         Player.Start();
                     }
                 }
                 int ind = MessageText.IndexOf("<<|");
-                int abcd = 0;
                 if (ind != -1)
                 {
-                    int i1 = 0;
+                    int length = 0;
                     for(int j = ind+3; j < MessageText.Length; j++)
                     {
-                        string arr= MessageText[j].ToString();
-                        if (arr != "|")
+                        string letter= MessageText[j].ToString();
+                        if (letter != "|")
                         {
-                            i1++;
+                            length++;
                         }
                         else
                         {
-                            abcd = Convert.ToInt32(MessageText.Substring(ind + 3, i1));
-                            cijfer = abcd;
-                            string lapx = MessageText.Substring(ind + 3, i1);
+                            cijfer = Convert.ToInt32(MessageText.Substring(ind + 3, length));
                             break;
                         }
                     }
@@ -110,7 +107,7 @@ namespace BelveDex
                 mainHandler.Post(() =>
                 {
                     chtext.Text = MessageText;
-                    windowManager.UpdateViewLayout(fl, param);
+                    windowManager.UpdateViewLayout(floatingView, param);
                 });
             })
                .Start();
@@ -125,11 +122,11 @@ namespace BelveDex
             base.OnCreate();
             var context = this.ApplicationContext;
             windowManager = this.GetSystemService(WindowService).JavaCast<IWindowManager>();
-            fl = new LinearLayout(this);
+            floatingView = new LinearLayout(this);
 
             LayoutInflater inflater = LayoutInflater.From(this);
             View vie = inflater.Inflate(Resource.Layout.layout_chat_head_txt, null);
-            fl = vie.FindViewById<LinearLayout>(Resource.Id.layout5);
+            floatingView = vie.FindViewById<LinearLayout>(Resource.Id.layout5);
 
 
 
@@ -207,7 +204,7 @@ namespace BelveDex
             delete_par.X = widthPix / 2 - 50; delete_par.Y = heightPix - 100;
             dele.X = 100; dele.Y = 100;
 
-            fl.SetOnTouchListener(this);
+            floatingView.SetOnTouchListener(this);
             moved = true;
 
             if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
@@ -217,7 +214,7 @@ namespace BelveDex
 
             }
 
-            windowManager.AddView(fl, param);
+            windowManager.AddView(floatingView, param);
 
 
 
@@ -255,9 +252,9 @@ namespace BelveDex
                     if (!moved)
                     {
                         this.StopSelf();
-                        windowManager.RemoveView(fl);
+                        windowManager.RemoveView(floatingView);
 
-                        fl = null;
+                        floatingView = null;
                         delete_thing = null;
                         Intent launchActivity1 = new Intent(this, typeof(MainActivity));
                         launchActivity1.AddFlags(ActivityFlags.SingleTop | ActivityFlags.NewTask);
@@ -301,7 +298,7 @@ namespace BelveDex
 
 
                     }
-                    windowManager.UpdateViewLayout(fl, param);
+                    windowManager.UpdateViewLayout(floatingView, param);
                     break;
             }
             return true;
@@ -310,9 +307,9 @@ namespace BelveDex
         public override void OnDestroy()
         {
             base.OnDestroy();
-            if (fl != null)
+            if (floatingView != null)
             {
-                windowManager.RemoveView(fl);
+                windowManager.RemoveView(floatingView);
             }
             if (delete_thing != null && delete_thing.IsAttachedToWindow)
             {
