@@ -27,16 +27,16 @@ namespace BelveDex
             Android.Manifest.Permission.ReadExternalStorage, 
             Android.Manifest.Permission.ReadPhoneState
         };
-        const int RequestLocationId = 0;
+        const int RequestPermissionsId = 0;
         protected override void OnCreate(Bundle savedInstanceState)
         {
 
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.image_viewer);
-            Button usrl = FindViewById<Button>(Resource.Id.retrybutton);
+            Button retry = FindViewById<Button>(Resource.Id.retrybutton);
             img = FindViewById<ImageView>(Resource.Id.photoview);
 
-            usrl.Click += (object a, System.EventArgs b) =>
+            retry.Click += (object sender, System.EventArgs e) =>
             {
                 GetPermission();
             };
@@ -48,7 +48,7 @@ namespace BelveDex
 
             // grantResults[5] is the sixth entry of Permissionslist, WriteExternalStorage, so the
             // order of that array must not change.
-            if (requestCode == RequestLocationId)
+            if (requestCode == RequestPermissionsId)
             {
                 if (grantResults.Length > 5 && grantResults[5] == Permission.Granted)
                 {
@@ -74,13 +74,13 @@ namespace BelveDex
             {
 
                 Snackbar.Make(img, "Phone storage is needed by the ATK News app to save user information", Snackbar.LengthIndefinite)
-                .SetAction("OK", v => RequestPermissions(Permissionslist, RequestLocationId)).Show();
+                .SetAction("OK", v => RequestPermissions(Permissionslist, RequestPermissionsId)).Show();
             }
 
             else
             {
 
-                RequestPermissions(Permissionslist, RequestLocationId);
+                RequestPermissions(Permissionslist, RequestPermissionsId);
             }
         }
 

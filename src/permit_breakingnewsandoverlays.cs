@@ -40,10 +40,10 @@ namespace BelveDex
                 StartActivity(new Intent(Android.App.Application.Context, typeof(MainActivity)));
                 Finish();
             }
-            Button usrl = FindViewById<Button>(Resource.Id.retrybutton);
+            Button retry = FindViewById<Button>(Resource.Id.retrybutton);
             img = FindViewById<ImageView>(Resource.Id.photoview);
 
-            usrl.Click += (object a, System.EventArgs b) =>
+            retry.Click += (object sender, System.EventArgs e) =>
             {
                 Android.Net.Uri packageUri = Android.Net.Uri.Parse("package:" + this.PackageName);
                 Intent overlayIntent = new Intent("android.settings.action.MANAGE_OVERLAY_PERMISSION", packageUri);
