@@ -69,29 +69,29 @@ namespace BelveDex
                         var intent = new Intent(Intent.ActionView, uri);
                         StartActivity(intent);
                         // Closing only works if the dialog was shown under the "attachdialog" tag.
-                        attachment_download_dialog attachmentdownloadD = (attachment_download_dialog)FragmentManager.FindFragmentByTag("attachdialog");
+                        attachment_download_dialog shown = (attachment_download_dialog)FragmentManager.FindFragmentByTag("attachdialog");
 
-                        if (attachmentdownloadD != null)
+                        if (shown != null)
                         {
-                            attachmentdownloadD.Dismiss();
+                            shown.Dismiss();
                         }
                     };
                 }
                 catch (System.InvalidCastException)
                 {
-                    attachment_download_dialog attachmentdownloadD = (attachment_download_dialog)FragmentManager.FindFragmentByTag("attachdialog");
-                    if (attachmentdownloadD != null)
+                    attachment_download_dialog shown = (attachment_download_dialog)FragmentManager.FindFragmentByTag("attachdialog");
+                    if (shown != null)
                     {
-                        attachmentdownloadD.Dismiss();
+                        shown.Dismiss();
                     }
                 }
             }
             else
             {
-                attachment_download_dialog attachmentdownloadD = (attachment_download_dialog)FragmentManager.FindFragmentByTag("attachdialog");
-                if (attachmentdownloadD != null)
+                attachment_download_dialog shown = (attachment_download_dialog)FragmentManager.FindFragmentByTag("attachdialog");
+                if (shown != null)
                 {
-                    attachmentdownloadD.Dismiss();
+                    shown.Dismiss();
                 }
             }
             return view;

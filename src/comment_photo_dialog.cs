@@ -26,9 +26,9 @@ namespace BelveDex
         public string pplink;
         public bool risenobo;
         public ImageView img;
-        public comment_photo_dialog(string y)
+        public comment_photo_dialog(string link)
         {
-            pplink = y;
+            pplink = link;
             risenobo = false;
         }
         public comment_photo_dialog()
@@ -41,10 +41,10 @@ namespace BelveDex
             if (risenobo)
             {
                 Toast.MakeText(this.Context, "Problem loading picture", ToastLength.Short).Show();
-                comment_photo_dialog crvc = FragmentManager.FindFragmentByTag("dialogphoto") as comment_photo_dialog;
-                if (crvc != null)
+                comment_photo_dialog shown = FragmentManager.FindFragmentByTag("dialogphoto") as comment_photo_dialog;
+                if (shown != null)
                 {
-                    crvc.Dismiss();
+                    shown.Dismiss();
                 }
             }
 
@@ -69,8 +69,8 @@ namespace BelveDex
             {
                 return;
             }
-            Bitmap bmpz = await GetImageBitmapFromUrl(new Uri(pplink));
-            img.SetImageBitmap(bmpz);
+            Bitmap picture = await GetImageBitmapFromUrl(new Uri(pplink));
+            img.SetImageBitmap(picture);
 
         }
         public async Task<Bitmap> GetImageBitmapFromUrl(Uri url)

@@ -32,9 +32,9 @@ namespace BelveDex
         public bool risenobo;
         public string[] pplink;
         public comments_adapter adapter;
-        public comments_dialog(int y)
+        public comments_dialog(int articleid)
         {
-            id = y;
+            id = articleid;
             risenobo = false;
         }
         public comments_dialog()
@@ -46,10 +46,10 @@ namespace BelveDex
             base.OnActivityCreated(savedInstanceState);
             if(risenobo)
             {
-                comments_dialog crvc = (comments_dialog)FragmentManager.FindFragmentByTag("dialog");
-                if (crvc != null)
+                comments_dialog shown = (comments_dialog)FragmentManager.FindFragmentByTag("dialog");
+                if (shown != null)
                 {
-                    crvc.Dismiss();
+                    shown.Dismiss();
                 }
             }
             
@@ -61,12 +61,12 @@ namespace BelveDex
         public void setanim(GifImageView gif)
         {
             byte[] gifBytes;
-            var assetss = this.Context.Assets;
-            using (var stream = new StreamReader(assetss.Open("loadinggg.gif")))
-            using (var mm = new MemoryStream())
+            var assets = this.Context.Assets;
+            using (var stream = new StreamReader(assets.Open("loadinggg.gif")))
+            using (var memory = new MemoryStream())
             {
-                stream.BaseStream.CopyTo(mm);
-                gifBytes = mm.ToArray();
+                stream.BaseStream.CopyTo(memory);
+                gifBytes = memory.ToArray();
             }
             gif.SetBytes(gifBytes);
             gif.StartAnimation();
@@ -113,19 +113,19 @@ namespace BelveDex
 
                 adapter = new comments_adapter(this.Context, comments);
                 lst.Adapter = adapter;
-                RelativeLayout fl = v.FindViewById<RelativeLayout>(Resource.Id.relrela);
-                fl.Visibility = ViewStates.Gone;
-                LinearLayout fds = v.FindViewById<LinearLayout>(Resource.Id.linearLayout3);
-                fds.Visibility = ViewStates.Visible;
+                RelativeLayout loading = v.FindViewById<RelativeLayout>(Resource.Id.relrela);
+                loading.Visibility = ViewStates.Gone;
+                LinearLayout content = v.FindViewById<LinearLayout>(Resource.Id.linearLayout3);
+                content.Visibility = ViewStates.Visible;
             }
             catch (Exception)
             {
                 Toast.MakeText(this.Context, "There is no internet connection available", ToastLength.Short).Show();
 
-                comments_dialog ml = (comments_dialog)FragmentManager.FindFragmentByTag("dialog");
-                if (ml != null)
+                comments_dialog shown = (comments_dialog)FragmentManager.FindFragmentByTag("dialog");
+                if (shown != null)
                 {
-                    ml.Dismiss();
+                    shown.Dismiss();
                 }
 
             }
@@ -150,8 +150,8 @@ namespace BelveDex
 
                 if (comments[i].plink != "")
                 {
-                    Bitmap bmpz = await GetImageBitmapFromUrl(new Uri(comments[i].plink));
-                    comments[i].Bitmap = bmpz;
+                    Bitmap picture = await GetImageBitmapFromUrl(new Uri(comments[i].plink));
+                    comments[i].Bitmap = picture;
                     Activity?.RunOnUiThread(() => { adapter.NotifyDataSetChanged(); });
                 }
                 
