@@ -64,9 +64,9 @@ namespace BelveDex
                                     {
                                         Toast.MakeText(this, "Comment has been posted", ToastLength.Short).Show();
                                         send = "1";
-                                        Intent lol = new Intent();
-                                        lol.PutExtra("send", send);
-                                        this.SetResult(Android.App.Result.Ok, lol);
+                                        Intent result = new Intent();
+                                        result.PutExtra("send", send);
+                                        this.SetResult(Android.App.Result.Ok, result);
                                         this.Finish();
                                     }
                                     else
@@ -116,9 +116,9 @@ namespace BelveDex
                                         {
                                             Toast.MakeText(this, "Comment has been posted", ToastLength.Short).Show();
                                             send = "1";
-                                            Intent lol = new Intent();
-                                            lol.PutExtra("send", send);
-                                            this.SetResult(Android.App.Result.Ok, lol);
+                                            Intent result = new Intent();
+                                            result.PutExtra("send", send);
+                                            this.SetResult(Android.App.Result.Ok, result);
                                             this.Finish();
                                         }
                                         else
@@ -149,9 +149,9 @@ namespace BelveDex
 
         public override void OnBackPressed()
         {
-            Intent lol = new Intent();
-            lol.PutExtra("comment", maincomment.Text);
-            this.SetResult(Android.App.Result.Ok, lol);
+            Intent result = new Intent();
+            result.PutExtra("comment", maincomment.Text);
+            this.SetResult(Android.App.Result.Ok, result);
             this.Finish();
         }
     }

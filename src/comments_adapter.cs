@@ -49,12 +49,12 @@ namespace BelveDex
                 row = LayoutInflater.From(mContext).Inflate(Resource.Layout.listitem_comments, null, false);
             }
 
-            TextView txtTitle = row.FindViewById<TextView>(Resource.Id.textView1h);
+            TextView txtComment = row.FindViewById<TextView>(Resource.Id.textView1h);
             TextView txtName = row.FindViewById<TextView>(Resource.Id.textView2h);
             TextView txtDate = row.FindViewById<TextView>(Resource.Id.textView3h);
             ImageView img = row.FindViewById<ImageView>(Resource.Id.imageView1h);
 
-            txtTitle.Text = mItems[position].Text;
+            txtComment.Text = mItems[position].Text;
             txtDate.Text = mItems[position].date;
             txtName.Text = mItems[position].name;
             if (mItems[position].plink != "")

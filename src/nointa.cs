@@ -14,10 +14,10 @@ namespace BelveDex
     {
         public int tpe;
         public string ftag;
-        public nointa(int typ, string t)
+        public nointa(int typ, string tag)
         {
             tpe = typ;
-            ftag = t;
+            ftag = tag;
         }
         /// <summary>
         /// A no-argument constructor is kept so the fragment can be created again on restore; it
@@ -40,19 +40,19 @@ namespace BelveDex
 
             retrybut.Click += (object a, EventArgs b) =>
             {
-                string ctd = ftag;
+                string tag = ftag;
                 // An empty tag falls back to "home" so the fragment is always added under some
                 // tag.
-                if (ctd == "")
+                if (tag == "")
                 {
-                    ctd = "home";
+                    tag = "home";
                 }
                 // Only type 0 is handled; any other value leaves retry doing nothing.
                 switch (tpe)
                 {
                     case 0:
                         {
-                            ((MainActivity)Activity).addfragment(new Home_frag(), ctd);
+                            ((MainActivity)Activity).addfragment(new Home_frag(), tag);
                             break;
                         }
                 }

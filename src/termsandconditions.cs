@@ -27,13 +27,13 @@ namespace BelveDex
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = inflater.Inflate(Resource.Layout.termsandconditions,container, false);
-            TextView textit = view.FindViewById<TextView>(Resource.Id.textView1);
+            TextView terms = view.FindViewById<TextView>(Resource.Id.textView1);
             Button but = view.FindViewById<Button>(Resource.Id.button3);
             if (bia)
             {
                 but.Text = "I agree";
             }
-            textit.Text= "Terms & Conditions \r\n"
+            terms.Text= "Terms & Conditions \r\n"
                         + "USER TERMS & CONDITIONS ('the agreement') \r\n"
                         + "Please read this agreement carefully. It sets out the terms under which Placeholder Studios offers you use of its interactive services as defined in clause 1.1 of this agreement.' BY USING ANY OF THE INTERACTIVE SERVICES AND/OR THE MOBILE APPLICATION YOU AGREE THAT YOU HAVE READ AND ACCEPT THESE TERMS AND CONDITIONS AND THAT THEY SHALL APPLY TO YOUR USE. IF YOU DO NOT WISH TO BE BOUND BY THEM, PLEASE CLOSE AND UNINSTAL THIS MOBILE APPLICATION. \r\n"
                         + "This agreement is made between you and Placeholder Studios \r\n"
