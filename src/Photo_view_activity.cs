@@ -165,7 +165,6 @@ namespace BelveDex
                 // Checked after the await because the inner helper swallows cancellation and
                 // returns null.
                 ct.ThrowIfCancellationRequested();
-                ct.ThrowIfCancellationRequested();
                 photoView.SetImageBitmap(picture);
             }
             catch
