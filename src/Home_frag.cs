@@ -434,11 +434,10 @@ namespace BelveDex
                     limit = System.Convert.ToInt32(separatedString[0]);
 
                     page = 1;
-                    if (limit > 10)
+                    if (limit > gap)
                     {
-                        int pagesize = 10;
-                        int pages = limit / pagesize;
-                        int rest = limit % pagesize;
+                        int pages = limit / gap;
+                        int rest = limit % gap;
                         pagelimit = pages;
                         if (pagelimit == 0)
                         {
