@@ -59,7 +59,7 @@ namespace BelveDex
         public ImageView localads;
 
         public int id;
-        public int ppp;
+        public int piccount;
         public int numcomments;
         public LinearLayout com1;
         public LinearLayout com2;
@@ -688,7 +688,7 @@ namespace BelveDex
 
                     separatedStrings = e.Result.Split(sep, StringSplitOptions.None);
 
-                    ppp = 1;
+                    piccount = 1;
                     realpic = new string[3];
                     compic = new string[3];
 

@@ -27,7 +27,7 @@ namespace BelveDex
         public string topicStarterName;
         public string UrlTopicStarterPicture;
         public string date;
-        public string[] separatedStringgs;
+        public string[] separatedStrings;
         public string[] compic_url;
         public Bitmap[] compic;
 		public ImageView profilepic;
@@ -137,15 +137,15 @@ namespace BelveDex
             {
                 if (e.Error == null)
                 {
-                    separatedStringgs = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
+                    separatedStrings = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
                     compic_url = new string[4];
                     compic = new Bitmap[2];
-                    name = separatedStringgs[0];
-                    txt = separatedStringgs[2];
-                    date = separatedStringgs[3];
-                    UrlTopicStarterPicture = separatedStringgs[1];
-                    topicStarterName = separatedStringgs[4];
-                    var ownerdeviceid = separatedStringgs[6];
+                    name = separatedStrings[0];
+                    txt = separatedStrings[2];
+                    date = separatedStrings[3];
+                    UrlTopicStarterPicture = separatedStrings[1];
+                    topicStarterName = separatedStrings[4];
+                    var ownerdeviceid = separatedStrings[6];
 
                     var ownerpanel = View.FindViewById<LinearLayout>(Resource.Id.closetopicc);
                     var editbutton = View.FindViewById<Button>(Resource.Id.welcome_x4);
@@ -363,16 +363,16 @@ namespace BelveDex
         {
             try
             {
-                if (separatedStringgs[5] != null && separatedStringgs[5] != "0" && separatedStringgs[5] != "" && separatedStringgs[5] != "-1")
+                if (separatedStrings[5] != null && separatedStrings[5] != "0" && separatedStrings[5] != "" && separatedStrings[5] != "-1")
                 {
                     topicppic.Visibility = ViewStates.Visible;
-                    var imageBitmap = await GetImageBitmapFromUrl(new Uri(separatedStringgs[5]));
+                    var imageBitmap = await GetImageBitmapFromUrl(new Uri(separatedStrings[5]));
                     topicppic.SetImageBitmap(imageBitmap);
                     topicppic.PostInvalidate();
 
                     topicppic.Click += delegate
                     {
-                        ((MainActivity)Activity).Openfullpicture(separatedStringgs[5]);
+                        ((MainActivity)Activity).Openfullpicture(separatedStrings[5]);
                     };
 
                 }
