@@ -357,10 +357,10 @@ namespace BelveDex
                 string[] sep = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
 
                 Random random = new Random();
-                int randomnumbear = random.Next(min + 1, min + 3);
+                int adposition = random.Next(min + 1, min + 3);
                 if (sep[0] != "0")
                 {
-                    mitems.Insert(randomnumbear, new news_ih_class
+                    mitems.Insert(adposition, new news_ih_class
                     {
                         adsize = sep[5],
                         img_link = sep[2],
@@ -371,8 +371,8 @@ namespace BelveDex
                         date = "",
                         cat = sep[3]
                     });
-                    bitys.Insert(randomnumbear, null);
-                    LoadAndShowAdsImages(randomnumbear);
+                    bitys.Insert(adposition, null);
+                    LoadAndShowAdsImages(adposition);
                     if (Activity != null)
                     {
                         Activity.RunOnUiThread(() =>

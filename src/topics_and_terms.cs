@@ -587,7 +587,7 @@ namespace BelveDex
                 size = size.Substring(0, size.Length - 1);
                 size += "0";
                 height = Convert.ToInt32(size);
-                string links = "";
+                string imagedata = "";
                 // The picture shown in the ImageView is what gets uploaded, scaled to the rounded
                 // size and saved as JPEG at quality 100.
                 BitmapDrawable drawable = (BitmapDrawable)theimage.Drawable;
@@ -598,13 +598,13 @@ namespace BelveDex
                 byte[] image = stream.ToArray();
                 // The image bytes travel base64-encoded in the POST body under "myImageData". The
                 // title, description and other fields go in the query string.
-                links = Convert.ToBase64String(image);
+                imagedata = Convert.ToBase64String(image);
                 var link = "http://www.forum-host.example/pais/app3_create_topic.php?title=" + Uri.EscapeDataString(nomber.Text) + "&textdesc=" + Uri.EscapeDataString(description.Text) + "&urlpic=" + Uri.EscapeDataString(url) + "&deviceid=" + deviceid + "&topicstartname=" + Uri.EscapeDataString(name);
                 using (var twc = new WebClient())
                 {
                     byte[] bytes = twc.UploadValues(link, new NameValueCollection()
                          {
-                            { "myImageData", links }
+                            { "myImageData", imagedata }
                          });
 
                     string response = twc.Encoding.GetString(bytes);
