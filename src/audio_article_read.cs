@@ -278,8 +278,7 @@ namespace BelveDex
                     // The topic key has the form "/topics/<id>", for example "/topics/42", and is
                     // used only for the subscription check; subscribe and unsubscribe get the bare
                     // id.
-                    eko = id.ToString();
-                    eko = "/topics/" + eko;
+                    eko = "/topics/" + id.ToString();
                     
                     follornah = ((MainActivity)Activity).CheckForSubscription(eko);
                     // The label is set here only when the reader is already subscribed; otherwise

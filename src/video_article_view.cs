@@ -224,8 +224,7 @@ namespace BelveDex
                     };
 
                     follow = view.FindViewById<TextView>(Resource.Id.follow);
-                    topicName = id.ToString();
-                    topicName = "/topics/" + topicName;
+                    topicName = "/topics/" + id.ToString();
                     follornah = ((MainActivity)Activity).CheckForSubscription(topicName);
                     if (follornah == true)
                     {
