@@ -160,9 +160,9 @@ namespace BelveDex
                     {
                         if (mitems[i].Image == null)
                         {
-                            Uri a = new Uri(mitems[i].img_link);
-                            Bitmap k = await GetImageBitmapFromUrl(a);
-                            bitys[i] = k;
+                            Uri link = new Uri(mitems[i].img_link);
+                            Bitmap picture = await GetImageBitmapFromUrl(link);
+                            bitys[i] = picture;
                             mitems[i].Image = bitys[i];
                            
                             if (Activity != null)
@@ -216,9 +216,9 @@ namespace BelveDex
                     await loadimages(min);
                     if (times > 5)
                     {
-                        using WebClient xd = new WebClient();
-                        xd.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ads_download);
-                        xd.DownloadStringAsync(new Uri("http://newsportal.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
+                        using WebClient client = new WebClient();
+                        client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ads_download);
+                        client.DownloadStringAsync(new Uri("http://newsportal.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
 
                     }
                 }
@@ -280,10 +280,10 @@ namespace BelveDex
                     }
                     try
                     {
-                        using (WebClient d = new WebClient())
+                        using (WebClient client = new WebClient())
                         {
-                            d.DownloadStringAsync(new Uri("http://www.newsportal.example/pais/app3_get_news_fromtype.php?min=0&max=2&cat=video"));
-                            d.DownloadStringCompleted += new DownloadStringCompletedEventHandler(LoadVideosAriba);
+                            client.DownloadStringAsync(new Uri("http://www.newsportal.example/pais/app3_get_news_fromtype.php?min=0&max=2&cat=video"));
+                            client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(LoadVideosAriba);
                         }
                     }
                     catch { }
@@ -292,9 +292,9 @@ namespace BelveDex
                     await loadimages(0);
                     if (times > 5)
                     {
-                        using WebClient xd = new WebClient();
-                        xd.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ads_download);
-                        xd.DownloadStringAsync(new Uri("http://newsportal.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
+                        using WebClient client = new WebClient();
+                        client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ads_download);
+                        client.DownloadStringAsync(new Uri("http://newsportal.example/pais/app3_get_localads.php?type=Banner&forc=Menu"));
 
                     }
 
@@ -393,8 +393,8 @@ namespace BelveDex
                 {
                     if (mitems[i].type == "Ads")
                     {
-                        Bitmap c = await GetImageBitmapFromUrl(new Uri(mitems[i].img_link));
-                        mitems[i].Image = c;
+                        Bitmap picture = await GetImageBitmapFromUrl(new Uri(mitems[i].img_link));
+                        mitems[i].Image = picture;
                         if (Activity != null)
                         {
                             Activity.RunOnUiThread(() =>
@@ -418,9 +418,9 @@ namespace BelveDex
             if (e.Error == null)
             {
                 String[] separatedString = e.Result.Split(new string[] { "<br>" }, StringSplitOptions.None);
-                int c;
-                bool a = int.TryParse(separatedString[0], out c);
-                if (a)
+                int count;
+                bool parsed = int.TryParse(separatedString[0], out count);
+                if (parsed)
                 {
                     if (cat == "audio" || cat == "video")
                     {
@@ -493,8 +493,8 @@ namespace BelveDex
                 {
                     using (var data = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     {
-                        Bitmap k = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
-                        return k;
+                        Bitmap picture = await BitmapFactory.DecodeStreamAsync(data).ConfigureAwait(false);
+                        return picture;
                     }
                 }
             }
