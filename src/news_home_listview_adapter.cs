@@ -79,8 +79,8 @@ namespace BelveDex
                 {
                     row = LayoutInflater.From(mContext).Inflate(Resource.Layout.news_home_listview_item_holder, null, false);
 
-                    ImageView imk = row.FindViewById<ImageView>(Resource.Id.imaA);
-                    imk.SetImageBitmap(mItems[position].Image);
+                    ImageView image = row.FindViewById<ImageView>(Resource.Id.imaA);
+                    image.SetImageBitmap(mItems[position].Image);
 
 
                     ImageView plsbg = row.FindViewById<ImageView>(Resource.Id.plsitbg);
@@ -122,19 +122,19 @@ namespace BelveDex
                     TextView title = row.FindViewById<TextView>(Resource.Id.tepatitlo);
                     title.Text = mItems[position].name;
 
-                    ImageView vuup = row.FindViewById<ImageView>(Resource.Id.videoup);
-                    vuup.SetImageBitmap(mItems[position].vid_up);
+                    ImageView videoup = row.FindViewById<ImageView>(Resource.Id.videoup);
+                    videoup.SetImageBitmap(mItems[position].vid_up);
 
 
-                    ImageView vudw = row.FindViewById<ImageView>(Resource.Id.videodown);
-                    vudw.SetImageBitmap(mItems[position].vid_down);
+                    ImageView videodown = row.FindViewById<ImageView>(Resource.Id.videodown);
+                    videodown.SetImageBitmap(mItems[position].vid_down);
                 }
                 else
                 {
                     row = LayoutInflater.From(mContext).Inflate(Resource.Layout.news_home_listview_item, null, false);
 
-                    ImageView imkg = row.FindViewById<ImageView>(Resource.Id.imaB);
-                    imkg.SetImageBitmap(mItems[position].Image);
+                    ImageView image = row.FindViewById<ImageView>(Resource.Id.imaB);
+                    image.SetImageBitmap(mItems[position].Image);
 
                     TextView title = row.FindViewById<TextView>(Resource.Id.tepatitlo);
                     title.Text = mItems[position].name;
@@ -172,28 +172,28 @@ namespace BelveDex
             else
             {
                 row = LayoutInflater.From(mContext).Inflate(Resource.Layout.list_item_ad, null, false);
-                ImageView pp = row.FindViewById<ImageView>(Resource.Id.imaB);
-                pp.SetImageBitmap(mItems[position].Image);
+                ImageView image = row.FindViewById<ImageView>(Resource.Id.imaB);
+                image.SetImageBitmap(mItems[position].Image);
 
-                TextView xxs = row.FindViewById<TextView>(Resource.Id.tepatitlo);
-                xxs.Text = mItems[position].txt;
+                TextView caption = row.FindViewById<TextView>(Resource.Id.tepatitlo);
+                caption.Text = mItems[position].txt;
 
 
                 // An empty ad caption collapses the text view so the image takes the whole row.
-                if (xxs.Text == "")
+                if (caption.Text == "")
                 {
-                    xxs.Visibility = ViewStates.Gone;
+                    caption.Visibility = ViewStates.Gone;
                 }
                 else
                 {
-                    xxs.Visibility = ViewStates.Visible;
+                    caption.Visibility = ViewStates.Visible;
                 }
 
                 // adsize "1" sets the ad image to a fixed 175dp height; any other value keeps the
                 // layout height.
                 if (mItems[position].adsize == "1")
                 {
-                    var layoutparams = pp.LayoutParameters;
+                    var layoutparams = image.LayoutParameters;
                     layoutparams.Height = ConvertDpIntoPx(mContext, 175);
                 }
 
