@@ -267,8 +267,8 @@ namespace BelveDex
                     // wording on the server leaves it in place.
                     text_text.Text = text_text.Text.Replace("(Kòrda si bo mira kualke akshon polisial, bisa nos!( 5550100 ), si nos usé! bo ta risibí karchi Cinemark pa wak kualke pelíkula ku bo ke)", "");
                     abheader.Text = headhead;
-                    ImageView imgsharr = view.FindViewById<ImageView>(Resource.Id.imgs);
-                    imgsharr.Click += delegate
+                    ImageView sharebutton = view.FindViewById<ImageView>(Resource.Id.imgs);
+                    sharebutton.Click += delegate
                     {
                         FragmentTransaction tx = FragmentManager.BeginTransaction();
                         DialogFragment dialog = new ShareArticle_dialog(text_text.Text, name);
@@ -305,21 +305,21 @@ namespace BelveDex
 
                     // Maps some category keys to longer display names; any other value is shown
                     // unchanged.
-                    string cat2 = cat;
+                    string categoryName = cat;
                     if(cat == "Botika")
                     {
-                        cat2 = "Botika Na Warda";
+                        categoryName = "Botika Na Warda";
                     }
 
                     if (cat == "Number")
                     {
-                        cat2 = "Wega di number";
+                        categoryName = "Wega di number";
                     }
                     if (cat == "Karnaval")
                     {
-                        cat2 = "Karnaval 2019";
+                        categoryName = "Karnaval 2019";
                     }
-                    text_ex.Text = date + " | " + cat2;
+                    text_ex.Text = date + " | " + categoryName;
 
                     // loadcomments only starts the request, so the await returns before the
                     // comments arrive. sakapicnan can then see numcomments at 0 and skip the
@@ -353,9 +353,9 @@ namespace BelveDex
                                     // outside any try.
                                     if (separatedString[0] != "0")
                                     {
-                                        int ent = Convert.ToInt32(separatedString[0]);
+                                        int count = Convert.ToInt32(separatedString[0]);
                                         List<attachment_class> mitems = new List<attachment_class>();
-                                        for (int t = 0; t < ent; t++)
+                                        for (int t = 0; t < count; t++)
                                         {
                                             attachment_class info = new attachment_class();
                                             info.id = separatedString[t * 2 + 2];
@@ -436,11 +436,11 @@ namespace BelveDex
         {
             try
             {
-                using (WebClient wrb = new WebClient())
+                using (WebClient client = new WebClient())
                 {
-                    wrb.DownloadStringAsync(new Uri("https://www.newsapp.example/pais/app2_get_article_comments.php?idd=" + id.ToString()));
+                    client.DownloadStringAsync(new Uri("https://www.newsapp.example/pais/app2_get_article_comments.php?idd=" + id.ToString()));
                     // Attach a method that will be called when the download is completed.  
-                    wrb.DownloadStringCompleted += async delegate (object sender, DownloadStringCompletedEventArgs e)
+                    client.DownloadStringCompleted += async delegate (object sender, DownloadStringCompletedEventArgs e)
                     {
                         if (e.Error == null)
                         {
@@ -569,11 +569,11 @@ namespace BelveDex
             com_image3.SetImageResource(Resource.Drawable.new_logo);
 
 
-            using (WebClient wrb = new WebClient())
+            using (WebClient client = new WebClient())
             {
-                wrb.DownloadStringAsync(new Uri("https://www.newsapp.example/pais/app2_get_article_comments.php?idd=" + id.ToString()));
+                client.DownloadStringAsync(new Uri("https://www.newsapp.example/pais/app2_get_article_comments.php?idd=" + id.ToString()));
                 // Attach a method that will be called when the download is completed.  
-                wrb.DownloadStringCompleted += new DownloadStringCompletedEventHandler(reload_download_complete);
+                client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(reload_download_complete);
             }
         }
         public async void reload_download_complete(object sender, DownloadStringCompletedEventArgs e)
