@@ -32,7 +32,7 @@ namespace BelveDex
         public Bitmap[] compic;
 		public ImageView profilepic;
 		public ImageView localads;
-        public ImageView topicppic;
+        public ImageView topicpic;
 
 
 		public int numcomments = 0;
@@ -41,7 +41,7 @@ namespace BelveDex
         public TextView txtad;
 		public TextView CreatedLabel;
         public LinearLayout CommentBlock1, CommentBlock2, CommentBlock3;
-        public LinearLayout commentslayy;
+        public LinearLayout commentslayout;
 
         public TextView comment_txt;
         public TextView comment2_txt;
@@ -167,8 +167,8 @@ namespace BelveDex
                     username = View.FindViewById<TextView>(Resource.Id.closedtopicusername);
                     thetext = View.FindViewById<TextView>(Resource.Id.divider2_13);
                     comment = View.FindViewById<TextView>(Resource.Id.commentl);
-                    topicppic = View.FindViewById<ImageView>(Resource.Id.divider_6);
-                    topicppic.Visibility = ViewStates.Gone;
+                    topicpic = View.FindViewById<ImageView>(Resource.Id.divider_6);
+                    topicpic.Visibility = ViewStates.Gone;
 
                     CreatedLabel = View.FindViewById<TextView>(Resource.Id.divider_7);
                     CreatedLabel.Text = "This topic created on " + date;
@@ -182,8 +182,8 @@ namespace BelveDex
 
                     
 
-                    commentslayy = View.FindViewById<LinearLayout>(Resource.Id.divider2_9);
-                    commentslayy.Visibility = ViewStates.Gone;
+                    commentslayout = View.FindViewById<LinearLayout>(Resource.Id.divider2_9);
+                    commentslayout.Visibility = ViewStates.Gone;
 
 
                     //comment1
@@ -310,7 +310,7 @@ namespace BelveDex
                                         date_txt.Text = separatedString[2];
                                         compic_url[0] = separatedString[4];
                                         CommentBlock1.Visibility = ViewStates.Visible;
-                                        commentslayy.Visibility = ViewStates.Visible;
+                                        commentslayout.Visibility = ViewStates.Visible;
                                     }
                                     if (num >= 2)
                                     {
@@ -365,19 +365,19 @@ namespace BelveDex
             {
                 if (separatedStrings[5] != null && separatedStrings[5] != "0" && separatedStrings[5] != "" && separatedStrings[5] != "-1")
                 {
-                    topicppic.Visibility = ViewStates.Visible;
+                    topicpic.Visibility = ViewStates.Visible;
                     var imageBitmap = await GetImageBitmapFromUrl(new Uri(separatedStrings[5]));
-                    topicppic.SetImageBitmap(imageBitmap);
-                    topicppic.PostInvalidate();
+                    topicpic.SetImageBitmap(imageBitmap);
+                    topicpic.PostInvalidate();
 
-                    topicppic.Click += delegate
+                    topicpic.Click += delegate
                     {
                         ((MainActivity)Activity).Openfullpicture(separatedStrings[5]);
                     };
 
                 }
                 else
-                topicppic.Visibility = ViewStates.Gone;
+                topicpic.Visibility = ViewStates.Gone;
             }
             catch { }
             
